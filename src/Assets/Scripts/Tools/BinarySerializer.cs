@@ -1,0 +1,86 @@
+using System;
+using System.IO;
+using System.Runtime.Serialization.Formatters.Binary;
+using UnityEngine;
+
+namespace Assets.Scripts.Tools
+{
+    public class BinarySerializer: ISerializer
+    {
+        public void Serialize(string fullFilePath, string key, PlayerData data)
+        {
+            fullFilePath = fullFilePath + ".save";
+            CreatePath(fullFilePath);
+
+            FileStream stream = new FileStream(fullFilePath, FileMode.Create);
+            BinaryFormatter formatter = new BinaryFormatter();
+            try
+            {
+                formatter.Serialize(stream, data);
+            }
+            catch (Exception e)
+            {
+                Debug.LogError($"Failed to serialize Binary. Reason: {e}");
+            }
+            finally
+            {
+                stream.Close();
+            }
+        }
+
+        public void Serialize<T>(string fullFilePath, string key, T data)
+        {
+            
+        }
+
+        public bool TryDeserialize(string fullFilePath, string key, out PlayerData result)
+        {
+            result = null;
+
+            if (!Path.HasExtension(fullFilePath))
+            {
+                fullFilePath = fullFilePath + ".save";
+            }
+
+            if (!File.Exists(fullFilePath))
+            {
+                Debug.Log("Binary Nothing to load");
+                return false;
+            }
+
+            byte[] updatedFile = File.ReadAllBytes(fullFilePath);
+            try
+            {
+                BinaryFormatter formatter = new BinaryFormatter();
+                using (MemoryStream stream = new MemoryStream(updatedFile))
+                {
+                    result = (PlayerData)formatter.Deserialize(stream);
+                }               
+                
+            }
+            catch (Exception e)
+            {
+                Debug.LogError("Failed to deserialize Binary. Reason: " + e.Message);
+                return false;
+            }
+            return true;
+        }
+
+        public bool TryDeserialize<T>(string fullFilePath, string key, out T result)
+        {
+            result = default;
+            return true;
+        }
+
+        private void CreatePath(string fullFilePath)
+        {
+            if (File.Exists(fullFilePath))
+            {
+                return;
+            }
+
+            Directory.CreateDirectory(Path.GetDirectoryName(fullFilePath));
+            File.Create(fullFilePath).Dispose();
+        }
+    }
+}

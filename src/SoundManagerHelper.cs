@@ -1,0 +1,41 @@
+using UnityEngine;
+using System.Collections;
+
+class SoundManagerHelper : MonoBehaviour
+{
+    /// <summary>
+    /// The Lerp runs from cur down to 0, the reverse of the stop fade.
+    /// </summary>
+    public void PlayFade(SoundEntity se, float fadeTime = 1)
+    {
+        float cur = se.Volume;
+        float target = 0;
+        StartCoroutine(Fade(se, target, cur, fadeTime));
+    }
+
+    public void StopFade(SoundEntity se ,float fadeTime = 1)
+    {
+        float target = 0;
+        float cur = se.Volume;
+        StartCoroutine(Fade(se, cur, target, fadeTime, true));
+    }
+
+    /// <summary>
+    /// Lerps the volume over fadeTime seconds; with stop set the entity is freed only after the
+    /// fade has finished.
+    /// </summary>
+    IEnumerator Fade(SoundEntity se, float startVolume, float targetVolume, float fadeTime, bool stop = false)
+    {
+        float startTime = Time.time;
+        while (Time.time - startTime <= fadeTime)
+        {
+            se.Volume = Mathf.Lerp(startVolume, targetVolume, (Time.time - startTime) / fadeTime);
+            yield return null;
+        }
+
+        if (stop)
+        {
+            se.Stop();
+        }
+    }
+}
