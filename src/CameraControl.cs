@@ -207,7 +207,7 @@ public class CameraControl : MonoBehaviour
         {
             ResetCamera();
         }
-        if (gameManager.GetGuiState() == GUIState.FullTutorial)
+        if (gameManager.GetGuiState() == GuiState.FullTutorial)
             return;
 
         switch (generator.mode)

@@ -60,6 +60,7 @@ public class KnifeControl : MonoBehaviour {
     private WeaponTrail trail;
     private Animator anim;
     private Direction turnDirection;
+    private float turnAngle, lastAngleZ;
 
     /// <summary>
     /// Restart runs for restart, menu, mode switch, game play, continue and weapon change. Revive
@@ -203,6 +204,13 @@ public class KnifeControl : MonoBehaviour {
         }
 
         vel = thisRig.velocity;
+        // In flight after a swipe, the z rotation is summed and each full turn is reported once.
+        if (!thisRig.isKinematic && !gameOver) {
+            float delta = thisTransform.eulerAngles.z - lastAngleZ;
+            lastAngleZ += delta;
+            turnAngle += delta > 180 ? delta - 360 : delta < -180 ? delta + 360 : delta;
+            if (turnAngle >= 360 || turnAngle <= -360) { turnAngle %= 360; EventManager.KnifeTurned(); }
+        }
         // The trail fades once vertical speed falls inside (-20, 20), near the top of the arc. It
         // does this once per throw.
         if (knifeForced && !trailStoped && !alwaysTrail && vel.y < 20 && vel.y > -20) {
@@ -242,6 +250,7 @@ public class KnifeControl : MonoBehaviour {
         }
 
         thisRig.isKinematic = false;
+        turnAngle = 0; lastAngleZ = thisTransform.eulerAngles.z;
         thisRig.AddForce(finalForce, ForceMode.Impulse);
 
         // Direction.Left = 0, Direction.Right = 1

@@ -7,6 +7,7 @@ public class KnifesJsonParametrs : MonoBehaviour
 
     private static KnifesJson knifesParams;
     private Coroutine load;
+    public static string RemoteUrl = "http://203.0.113.10:1234/Knifes/KnifesParametrs.txt";
 
     private void Awake()
     {
@@ -39,7 +40,7 @@ public class KnifesJsonParametrs : MonoBehaviour
 
     private IEnumerator Load()
     {
-        WWW www = new WWW("http://203.0.113.10:1234/Knifes/KnifesParametrs.txt");
+        WWW www = new WWW(RemoteUrl);
         yield return www;
 
         // On failure, the last loaded parameters stay in use.

@@ -12,6 +12,8 @@ public class RemoteDate
     static Dictionary<int,DateTime> remoteDateTimes = new Dictionary<int, DateTime>();
     static readonly object remoteDateTimesLock = new object();
     static int index = 0;
+    public static string NtpHost = "pool.ntp.org";
+    public static int NtpPort = 123;
     public static int DiscoverNetworkTime()
     {
         // Each call gets a new key, and the thread stores its result under that key.
@@ -25,8 +27,8 @@ public class RemoteDate
         {
             try
             {
-                IPAddress[] addresses = Dns.GetHostEntry("pool.ntp.org").AddressList;
-                IPEndPoint ipEndPoint = new IPEndPoint(addresses[0], 123);
+                IPAddress[] addresses = Dns.GetHostEntry(NtpHost).AddressList;
+                IPEndPoint ipEndPoint = new IPEndPoint(addresses[0], NtpPort);
 
                 Socket socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
 

@@ -34,35 +34,10 @@ namespace Assets.Scripts.Tools
         }
 
         /// <summary>
-        /// Create data manager with selected serializer.
-        /// </summary>
-        /// <param name="serializer">serializer type</param>
-        public DataManager(SerializerType serializer)
-        {
-            if (serializer == SerializerType.Json)
-            {
-                Serializer = new JsonSerializer();
-            }
-            else if (serializer == SerializerType.Binary)
-            {
-                Serializer = new BinarySerializer();
-            }
-            else
-            {
-                throw new MyDataManagerException("Wrong data serializer!");
-            }
-        }
-
-        /// <summary>
         /// Serializes with whatever serializer the constructor picked, then writes the result
         /// through SaveToFile, so any write failure is only logged and never reaches the caller.
         /// </summary>
         public void Save(string filePath, string saveName, object savedData)
-        {
-            SaveToFile(filePath, saveName, Serializer.Serialize(savedData));
-        }
-
-        public void Save<T>(string filePath, string saveName, T savedData)
         {
             SaveToFile(filePath, saveName, Serializer.Serialize(savedData));
         }

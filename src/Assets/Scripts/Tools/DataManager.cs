@@ -2,7 +2,7 @@ using Scripts.Tools;
 
 namespace Assets.Scripts.Tools
 {
-    public class DataManager
+    public partial class DataManager
     {
         private readonly ISerializer serializer;
 
@@ -20,6 +20,7 @@ namespace Assets.Scripts.Tools
                     serializer = new JsonSerializer();
                     break;
             }
+            Serializer = (Serializers.IMyDataSerializer)serializer;
         }
 
         public void Save(string fullFilePath, string key, PlayerData data)

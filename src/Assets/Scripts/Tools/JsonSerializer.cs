@@ -4,8 +4,12 @@ using UnityEngine;
 
 namespace Assets.Scripts.Tools
 {
-    public class JsonSerializer : ISerializer
+    public class JsonSerializer : ISerializer, Serializers.IMyDataSerializer
     {
+        public string Serialize(object data) => JsonUtility.ToJson(data, false);
+        public object Deserialize(string data, Type type) => JsonUtility.FromJson(data, type);
+        public T Deserialize<T>(string data) => JsonUtility.FromJson<T>(data);
+
         public void Serialize(string fullFilePath, string key, PlayerData data)
         {
             JsonPlayerData jsonPlayerData = new JsonPlayerData(data);

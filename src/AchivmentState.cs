@@ -1,0 +1,6 @@
+public enum AchivmentState
+{
+    Closed,
+    Open,
+    Rewarded
+}

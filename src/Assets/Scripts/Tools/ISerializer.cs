@@ -1,0 +1,16 @@
+namespace Assets.Scripts.Tools
+{
+    /// <summary>
+    /// Writes and reads the player's saves under a file path (binary) or a PlayerPrefs key (JSON).
+    /// </summary>
+    public interface ISerializer
+    {
+        void Serialize(string fullFilePath, string key, PlayerData data);
+
+        void Serialize<T>(string fullFilePath, string key, T data);
+
+        bool TryDeserialize(string fullFilePath, string key, out PlayerData result);
+
+        bool TryDeserialize<T>(string fullFilePath, string key, out T result);
+    }
+}

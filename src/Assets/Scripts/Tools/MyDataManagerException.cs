@@ -1,0 +1,11 @@
+using System;
+
+namespace Assets.Scripts.Tools
+{
+    public class MyDataManagerException : Exception
+    {
+        public MyDataManagerException(string message) : base(message)
+        {
+        }
+    }
+}

@@ -1,0 +1,33 @@
+using System;
+using UnityEngine;
+
+namespace Assets.Scripts.Utilities
+{
+    /// <summary>
+    /// A Vector3 that BinaryFormatter and JsonUtility can both store.
+    /// </summary>
+    [Serializable]
+    public struct SerializableVector3
+    {
+        public float x;
+        public float y;
+        public float z;
+
+        public SerializableVector3(float x, float y, float z)
+        {
+            this.x = x;
+            this.y = y;
+            this.z = z;
+        }
+
+        public static implicit operator Vector3(SerializableVector3 v)
+        {
+            return new Vector3(v.x, v.y, v.z);
+        }
+
+        public static implicit operator SerializableVector3(Vector3 v)
+        {
+            return new SerializableVector3(v.x, v.y, v.z);
+        }
+    }
+}

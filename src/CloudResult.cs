@@ -1,0 +1,7 @@
+public enum CloudResult
+{
+    Saved,
+    Downloaded,
+    Unavailable,
+    Error
+}

@@ -1,0 +1,6 @@
+public enum CoinsRatio
+{
+    x1,
+    x2,
+    x3
+}

@@ -1,0 +1,7 @@
+public enum GameMode
+{
+    Endless,
+    Meditation,
+    Trees,
+    Target
+}

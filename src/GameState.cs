@@ -1,0 +1,7 @@
+public enum GameState
+{
+    Menu,
+    GamePlay,
+    GameOver,
+    Play = GamePlay
+}

@@ -1,0 +1,6 @@
+public enum ItemState
+{
+    Closed,
+    Open,
+    Selected
+}

@@ -1,0 +1,7 @@
+public enum PriceType
+{
+    InGame,
+    Ads,
+    USD,
+    Coins = InGame
+}

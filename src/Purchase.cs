@@ -1,0 +1,24 @@
+public enum Purchase
+{
+    None,
+    FantasyWeapon,
+    DarkWeapon,
+    AmericanKnife,
+    RocketKnife,
+    GlassKnife,
+    DestinyKnife,
+    NoAds,
+    Coins1,
+    WeaponsPack1,
+    WeaponsPack2,
+    WeaponsPack3,
+    WeaponsPack4,
+    WeaponsPack5,
+    WeaponsPack6,
+    WeaponsPack7,
+    WeaponsPack8,
+    WeaponsPack9,
+    WeaponsPack10,
+    WeaponsPack11,
+    WeaponsPack12
+}

@@ -1,0 +1,6 @@
+public enum Weight
+{
+    L,
+    M,
+    H
+}
