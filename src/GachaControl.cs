@@ -116,8 +116,8 @@ public class GachaControl : MonoBehaviour
         gameManager.playerData.gachaOpenCount++;
         gameManager.SetMoney(spinCoins[UnityEngine.Random.Range(0, spinCoins.Length)]);
         gameManager.SavePlayerData();
-        pushNotificationManager.GachaShedule(GetGachaSpan());
         Init();
+        pushNotificationManager.GachaShedule(GetGachaSpan());
     }
 
     /// <summary>
@@ -139,7 +139,7 @@ public class GachaControl : MonoBehaviour
     }
 
     /// <summary>
-    /// Watches a video to make the spin free now; the skip pop-up then closes itself.
+    /// Watches a video to make the spin free now, then closes the skip pop-up.
     /// </summary>
     public void ButtonSkipYes()
     {
@@ -153,6 +153,7 @@ public class GachaControl : MonoBehaviour
             gameManager.playerData.lastGachaSpinDate = DateTime.UtcNow - GetGachaSpan();
             pushNotificationManager.ClearGachaShedule();
             Init();
+            ButtonSkipNo();
         }, "GachaSkip");
     }
 

@@ -7,7 +7,7 @@ using UnityEngine;
 public class ScreenShooter : MonoBehaviour
 {
     [SerializeField]
-    private string screenshotName = "FlippyKnifeRecord.png";
+    private string screenshotName = "KnifeRecord.png";
 
     private NativeShare nativeShare;
     private bool hasScreenshot;
