@@ -14,7 +14,7 @@ using UnityEngine.UI;
 /// </summary>
 public static class GameHost
 {
-    const string Usage = "commands: call Type.Method [arg] | swipe x1 y1 x2 y2 | tap x y | wait s | key escape | pause | resume | focus off|on | show | get Type.member... | quit";
+    const string Usage = "commands: call Type.Method [arg] | swipe x1 y1 x2 y2 [object] | toggle name | tap x y | wait s | key escape | pause | resume | focus off|on | show | get Type.member... | quit";
 
     public static void Start()
     {
@@ -38,7 +38,8 @@ public static class GameHost
             switch (p[0].ToLowerInvariant())
             {
                 case "call": Call(p[1], p.Length > 2 ? string.Join(" ", p.Skip(2)) : null); break;
-                case "swipe": Swipe(F(p[1]), F(p[2]), F(p[3]), F(p[4])); break;
+                case "swipe": Swipe(F(p[1]), F(p[2]), F(p[3]), F(p[4]), p.Length > 5 ? p[5] : null); break;
+                case "toggle": SetToggle(p[1]); break;
                 case "tap": Tap(F(p[1]), F(p[2])); break;
                 case "wait": Engine.Run(F(p[1])); break;
                 case "key":
@@ -49,7 +50,7 @@ public static class GameHost
                 case "focus": Engine.Send("OnApplicationFocus", p[1].ToLowerInvariant() != "off"); Engine.Frame(); break;
                 case "show": Show(); break;
                 case "get": Get(p[1]); break;
-                case "quit": Engine.Send("OnApplicationQuit"); break;
+                case "quit": Engine.Send("OnApplicationFocus", false); Engine.Send("OnApplicationQuit"); break;
                 default: Print(Usage); break;
             }
         }
@@ -145,21 +146,22 @@ public static class GameHost
         return e;
     }
 
-    /// <summary>Components of the active click detector's object, as the EventSystem would hit.</summary>
-    static List<MonoBehaviour> Receivers()
+    /// <summary>Components of the named active object (else the click detector's), as the EventSystem would hit.</summary>
+    static List<MonoBehaviour> Receivers(string objectName = null)
     {
         List<MonoBehaviour> list = new List<MonoBehaviour>();
         ClickDetector cd = UnityEngine.Object.FindObjectOfType<ClickDetector>();
-        if (cd == null) return list;
-        foreach (MonoBehaviour mb in cd.gameObject.GetComponents<MonoBehaviour>())
+        GameObject go = objectName != null ? GameObject.Find(objectName) : cd == null ? null : cd.gameObject;
+        if (go == null) return list;
+        foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
             if (mb.enabled) list.Add(mb);
         return list;
     }
 
-    static void Swipe(float x1, float y1, float x2, float y2)
+    static void Swipe(float x1, float y1, float x2, float y2, string objectName)
     {
         Vector2 a = new Vector2(x1, y1), b = new Vector2(x2, y2);
-        List<MonoBehaviour> rec = Receivers();
+        List<MonoBehaviour> rec = Receivers(objectName);
         Input.SetTouches(MakeTouch(TouchPhase.Began, a, Vector2.zero));
         foreach (var r in rec) if (r is IPointerDownHandler) ((IPointerDownHandler)r).OnPointerDown(Pointer(a, a, Vector2.zero));
         Engine.Frame();
@@ -200,6 +202,16 @@ public static class GameHost
     }
 
     #endregion
+
+    /// <summary>A tap on the active toggle of that object name (it turns on).</summary>
+    static void SetToggle(string name)
+    {
+        GameObject go = GameObject.Find(name);
+        Toggle t = go == null ? null : go.GetComponent<Toggle>();
+        if (t == null) { Print("no toggle " + name); return; }
+        t.isOn = true;
+        Engine.Frame();
+    }
 
     static void Show()
     {

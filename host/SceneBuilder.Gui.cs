@@ -72,10 +72,10 @@ public static partial class SceneBuilder
         canvas = Go("Canvas");
         Transform c = canvas.transform;
 
-        // The game starts in the GamePlay state (the enum's first value): its window is shown,
+        // The game starts in the Menu state (the enum's first value): its window is shown,
         // every other window waits inactive.
-        gamePlayPanel = Ui("GamePlay", c);
-        menuPanel = Ui("Menu", c, false);
+        gamePlayPanel = Ui("GamePlay", c, false);
+        menuPanel = Ui("Menu", c);
         alwaysPanel = Ui("Always", c);
         weaponsPanel = Ui("Weapons", c, false);
         achivPanel = Ui("Achivments", c, false);
@@ -245,9 +245,15 @@ public static partial class SceneBuilder
         RectTransform aboutContent = Ui("Content", aboutScroll.transform);
         aboutContent.anchoredPosition = new Vector2(0, -800);
         Set(aas, "rect", aboutContent);
+        Set(aas, "curve", new AnimationCurve(new Keyframe(0, 0, 0.05f, 0.05f), new Keyframe(20, 1, 0.05f, 0.05f)));
+        Set(aas, "pauseStart", 1f);
+        Set(aas, "pauseAfterScroll", 2f);
         GameObject logo = Go("Logo", about);
-        logo.AddComponent<LogoControl>();
+        LogoControl logoControl = logo.AddComponent<LogoControl>();
         Anim(logo, "idle", "tap");
+        Set(logoControl, "curve", new AnimationCurve(new Keyframe(0, 0), new Keyframe(0.4f, 1.1f), new Keyframe(0.6f, 1f)));
+        Set(logoControl, "speed", 10f);
+        foreach (string f in new[] { "maxAngleX", "maxAngleY", "maxAngleZ" }) Set(logoControl, f, 30f);
 
         // The swipe area: off until play starts (GameManager.SetClickDetector).
         clickDetectorGo = Go("ClickDetector", c, false);

@@ -33,7 +33,9 @@ namespace UnityEngine
         }
 
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
-        public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
+        /// <summary>GAME_LANGUAGE (a SystemLanguage name) if set, else English.</summary>
+        public static SystemLanguage systemLanguage { get; set; } =
+            Enum.TryParse(Environment.GetEnvironmentVariable("GAME_LANGUAGE"), out SystemLanguage lang) ? lang : SystemLanguage.English;
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
         public static string version { get; set; } = "1.0";
         public static bool isEditor { get { return false; } }
