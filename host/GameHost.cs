@@ -14,7 +14,7 @@ using UnityEngine.UI;
 /// </summary>
 public static class GameHost
 {
-    const string Usage = "commands: call Type.Method [arg] | swipe x1 y1 x2 y2 | tap x y | wait s | key escape | pause | resume | focus off|on | show | get Type.member... | quit";
+    const string Usage = "commands: call Type.Method [arg] | swipe x1 y1 x2 y2 | tap x y | wait s | key escape | pause | resume | focus off|on | show | get Type.member... | ntp | quit";
 
     public static void Start()
     {
@@ -50,6 +50,7 @@ public static class GameHost
                 case "show": Show(); break;
                 case "get": Get(p[1]); break;
                 case "quit": Engine.Send("OnApplicationQuit"); break;
+                case "ntp": NetworkTime(); break;
                 default: Print(Usage); break;
             }
         }
@@ -57,6 +58,19 @@ public static class GameHost
         {
             Print(Usage);
         }
+    }
+
+    /// <summary>RemoteDate (no script calls it) asks the local NTP replacement for the time.</summary>
+    static void NetworkTime()
+    {
+        LocalNtpServer server = new LocalNtpServer();
+        RemoteDate.NtpPort = server.Start();
+        int id = RemoteDate.DiscoverNetworkTime();
+        DateTime time = default(DateTime);
+        bool got = false;
+        for (int i = 0; i < 60 && !(got = new RemoteDate().GetNetworkTime(id, out time)); i++) System.Threading.Thread.Sleep(100);
+        Print(got ? "network time " + time.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture) : "no network time");
+        server.Stop();
     }
 
     static float F(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }

@@ -14,7 +14,7 @@ namespace UnityEngine
         public static float FixedStep = 1f / 30f;
         public static Action<string> Log = s => Console.WriteLine(s);
 
-        /// <summary>Empty world and static state of a fresh process (settings of Engine, Application, Screen and WWW.RewriteUrl stay).</summary>
+        /// <summary>Empty world and static state of a fresh process (settings of Engine, Application and Screen stay).</summary>
         public static void Reset()
         {
             foreach (var go in World.objects.ToArray()) go.MarkDestroyed();

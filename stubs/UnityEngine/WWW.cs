@@ -9,9 +9,6 @@ namespace UnityEngine
     {
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
 
-        /// <summary>Optional host setting: maps the address the code names to a local one (null: unchanged).</summary>
-        public static Func<string, string> RewriteUrl;
-
         readonly Task task;
         volatile bool done;
         string err;
@@ -22,8 +19,7 @@ namespace UnityEngine
         public WWW(string url)
         {
             this.url = url;
-            var target = RewriteUrl != null ? RewriteUrl(url) : url;
-            task = Fetch(target);
+            task = Fetch(url);
         }
 
         async Task Fetch(string target)
