@@ -103,9 +103,11 @@ public class CloudTests
     }
 
     [Fact]
-    public void CloudReportsUnavailableFileAndNoConnection()
+    public void CloudReportsSameVersionUnavailableFileAndNoConnection()
     {
-        Returning();
+        // The scene's version is 1: the same version is no update.
+        Returning(300, () => WriteDatabase("{\"UpdateVersion\":{\"Android\":1}}"));
+        Assert.False(Shown("popUpNewVersion"));
         Directory.Delete(FirebaseStorage.StorageFolder, true);
         TestGame.Run("call GuiManager.ButtonCloudSavePopUp", "call GuiManager.ButtonCloudSaveDownload", "wait 0.5");
         Assert.Equal("Cloud save is unavailable", Text("cloudResultText"));
