@@ -14,7 +14,7 @@ using UnityEngine.UI;
 /// </summary>
 public static class GameHost
 {
-    const string Usage = "commands: call Type.Method [arg] | swipe x1 y1 x2 y2 | tap x y | wait s | key escape | pause | resume | focus off|on | show | get Type.member... | quit";
+    const string Usage = "commands: call Type.Method [arg] | swipe x1 y1 x2 y2 | tap x y | wait s | toggle name | key escape | pause | resume | focus off|on | show | get Type.member... | quit";
 
     public static void Start()
     {
@@ -40,6 +40,7 @@ public static class GameHost
                 case "call": Call(p[1], p.Length > 2 ? string.Join(" ", p.Skip(2)) : null); break;
                 case "swipe": Swipe(F(p[1]), F(p[2]), F(p[3]), F(p[4])); break;
                 case "tap": Tap(F(p[1]), F(p[2])); break;
+                case "toggle": Toggle(p[1]); break;
                 case "wait": Engine.Run(F(p[1])); break;
                 case "key":
                     if (p[1].ToLowerInvariant() != "escape") { Print(Usage); break; }
@@ -145,11 +146,15 @@ public static class GameHost
         return e;
     }
 
-    /// <summary>Components of the active click detector's object, as the EventSystem would hit.</summary>
+    /// <summary>
+    /// Components of the object the EventSystem would hit: an open drag area (EventTrigger) lies
+    /// over the active click detector.
+    /// </summary>
     static List<MonoBehaviour> Receivers()
     {
         List<MonoBehaviour> list = new List<MonoBehaviour>();
-        ClickDetector cd = UnityEngine.Object.FindObjectOfType<ClickDetector>();
+        Component cd = UnityEngine.Object.FindObjectOfType<EventTrigger>();
+        if (cd == null) cd = UnityEngine.Object.FindObjectOfType<ClickDetector>();
         if (cd == null) return list;
         foreach (MonoBehaviour mb in cd.gameObject.GetComponents<MonoBehaviour>())
             if (mb.enabled) list.Add(mb);
@@ -184,6 +189,15 @@ public static class GameHost
             if (r is IPointerUpHandler) ((IPointerUpHandler)r).OnPointerUp(Pointer(b, a, Vector2.zero));
             if (r is IEndDragHandler) ((IEndDragHandler)r).OnEndDrag(Pointer(b, a, Vector2.zero));
         }
+        Engine.Frame();
+    }
+
+    /// <summary>A tap on the active toggle of that name (it turns on; its listeners run).</summary>
+    static void Toggle(string name)
+    {
+        Toggle t = UnityEngine.Object.FindObjectsOfType<Toggle>().FirstOrDefault(x => x.gameObject.name == name);
+        if (t == null) { Print("no toggle " + name); return; }
+        t.isOn = true;
         Engine.Frame();
     }
 

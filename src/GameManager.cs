@@ -1089,14 +1089,14 @@ public class GameManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Both money methods add the amount, so a spend must be passed as a negative number. Zero is
-    /// skipped, so the GUI and shop are not redrawn for nothing.
+    /// SpendMoney takes the amount off, SetMoney adds it. Zero is skipped, so the GUI and shop are
+    /// not redrawn for nothing.
     /// </summary>
     public void SpendMoney(int money)
     {
         if (money == 0) { return; }
 
-        Coins += money;
+        Coins -= money;
     }
 
     public void SetMoney(int money)
