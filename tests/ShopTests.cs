@@ -82,8 +82,6 @@ public class ShopTests
     public void WeaponsShopButtonsVideosStoreSiteAndPaging()
     {
         StartPastTutorials();
-        var log = new List<string>();
-        Engine.Log = s => log.Add(s);
         TestGame.Run("call GuiManager.ButtonWeapons", "wait 1");
         GameManager gm = TestGame.Find<GameManager>();
 
@@ -91,7 +89,11 @@ public class ShopTests
         Assert.True(Shown("lockedButton"));
         TestGame.Run("toggle Katana");
         Assert.True(Shown("dailyPrizeButton"));
+        var log = new List<string>();
+        Action<string> print = Engine.Log;
+        Engine.Log = s => log.Add(s);
         TestGame.Run("toggle PartnerKnife", "call ShopManager.VisitWeaponSite");
+        Engine.Log = print;
         Assert.True(Shown("getCoinsButton"));
         Assert.True(((GameObject)F(WeaponPreview3D.Instance, "closedMark")).activeSelf);
         Assert.Contains("OpenURL https://example.com/partner-knife", log);
@@ -166,6 +168,7 @@ public class ShopTests
         pd.weaponsNovelty.RemoveRange(40, 62);
         pd.weaponsSale.RemoveRange(40, 62);
         pd.weaponStates[5] = ItemState.Open;
+        pd.weaponsNovelty[5] = true;
         pd.weaponsAdsPrice = new List<float> { 1f, 2f };
         gm.SavePlayerData();
 
@@ -174,6 +177,7 @@ public class ShopTests
         Assert.Equal(102, pd.weaponStates.Count);
         Assert.Equal(102, pd.weaponsSale.Count);
         Assert.Equal(ItemState.Open, Data()[5].state);
+        Assert.True(Data()[5].isNewImage.enabled);
         Assert.Equal(ItemState.Closed, Data()[101].state);
         Assert.Equal(10, pd.weaponsAdsPrice.Count);
         Assert.Equal(1f, Data()[3].price);
