@@ -39,8 +39,8 @@ public static class GameHost
             {
                 case "call": Call(p[1], p.Length > 2 ? string.Join(" ", p.Skip(2)) : null); break;
                 case "swipe": Swipe(F(p[1]), F(p[2]), F(p[3]), F(p[4]), p.Length > 5 ? p[5] : null); break;
-                case "toggle": SetToggle(p[1]); break;
                 case "tap": Tap(F(p[1]), F(p[2])); break;
+                case "toggle": Toggle(p[1]); break;
                 case "wait": Engine.Run(F(p[1])); break;
                 case "key":
                     if (p[1].ToLowerInvariant() != "escape") { Print(Usage); break; }
@@ -160,14 +160,17 @@ public static class GameHost
         return e;
     }
 
-    /// <summary>Components of the named active object (else the click detector's), as the EventSystem would hit.</summary>
+    /// <summary>
+    /// Components of the named active object, else of the object the EventSystem would hit: an
+    /// open drag area (EventTrigger) lies over the active click detector.
+    /// </summary>
     static List<MonoBehaviour> Receivers(string objectName = null)
     {
         List<MonoBehaviour> list = new List<MonoBehaviour>();
-        ClickDetector cd = UnityEngine.Object.FindObjectOfType<ClickDetector>();
-        GameObject go = objectName != null ? GameObject.Find(objectName) : cd == null ? null : cd.gameObject;
-        if (go == null) return list;
-        foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
+        Component cd = objectName != null ? GameObject.Find(objectName)?.transform : UnityEngine.Object.FindObjectOfType<EventTrigger>();
+        if (cd == null && objectName == null) cd = UnityEngine.Object.FindObjectOfType<ClickDetector>();
+        if (cd == null) return list;
+        foreach (MonoBehaviour mb in cd.gameObject.GetComponents<MonoBehaviour>())
             if (mb.enabled) list.Add(mb);
         return list;
     }
@@ -203,6 +206,15 @@ public static class GameHost
         Engine.Frame();
     }
 
+    /// <summary>A tap on the active toggle of that name (it turns on; its listeners run).</summary>
+    static void Toggle(string name)
+    {
+        Toggle t = UnityEngine.Object.FindObjectsOfType<Toggle>().FirstOrDefault(x => x.gameObject.name == name);
+        if (t == null) { Print("no toggle " + name); return; }
+        t.isOn = true;
+        Engine.Frame();
+    }
+
     static void Tap(float x, float y)
     {
         Vector2 a = new Vector2(x, y);
@@ -216,16 +228,6 @@ public static class GameHost
     }
 
     #endregion
-
-    /// <summary>A tap on the active toggle of that object name (it turns on).</summary>
-    static void SetToggle(string name)
-    {
-        GameObject go = GameObject.Find(name);
-        Toggle t = go == null ? null : go.GetComponent<Toggle>();
-        if (t == null) { Print("no toggle " + name); return; }
-        t.isOn = true;
-        Engine.Frame();
-    }
 
     static void Show()
     {

@@ -36,6 +36,7 @@ public static partial class SceneBuilder
         BuildWeapons();
         BuildExtras();
         BuildCloud();
+        BuildShops();
         Fill();
     }
 
