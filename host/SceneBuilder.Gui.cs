@@ -276,10 +276,6 @@ public static partial class SceneBuilder
         {
             Set(gacha, "counterText", Label("GachaCounter", menuPanel));
             Set(gacha, "readyMark", Go("GachaReady", menuPanel, false));
-            Set(gacha, "popUpRemind", PopUp("PopUpGachaRemind", canvas.transform));
-            GameObject skip = PopUp("PopUpGachaSkip", canvas.transform);
-            Set(gacha, "popUpSkip", skip);
-            Set(gacha, "skipButtonYes", Go("SkipButtonYes", skip).AddComponent<Button>());
         }
         Component notes = (Component)GameHost.FindSceneObject("TextNotificationManager");
         if (notes != null)

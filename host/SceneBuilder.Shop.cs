@@ -102,8 +102,10 @@ public static partial class SceneBuilder
         Set(am, "discription", Label("Discription", achivPanel));
         Set(am, "preview", Img("Preview", achivPanel));
         Set(am, "fadeImage", Img("AchivFade", achivPanel));
-        foreach (string tg in new[] { "rateToggle", "fbToggle", "instToggle", "twToggle" })
-            Set(am, tg, Go(tg, achivPanel).AddComponent<Toggle>());
+        // The link goals' own toggles: rate 4, Facebook 5, Twitter 6, Instagram 7 (AchivmentsControl).
+        string[] links = { "rateToggle", "fbToggle", "twToggle", "instToggle" };
+        for (int i = 0; i < links.Length; i++)
+            Set(am, links[i], g.GetChild(4 + i).GetComponent<Toggle>());
 
         // The unlocked-achievement pop-up queue: its animator calls Send (next reward) when shown.
         GameObject pop = PopUp("PopUpAchivments", canvas.transform);

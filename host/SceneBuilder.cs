@@ -35,6 +35,7 @@ public static partial class SceneBuilder
         BuildWorld();
         BuildWeapons();
         BuildExtras();
+        BuildPrizes();
         Fill();
     }
 

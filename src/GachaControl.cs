@@ -4,15 +4,14 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// The free gacha spin on the menu: a spin is free once per span. Until then the menu shows the
-/// countdown, and the pop-ups offer a reminder notification or skipping the wait with a video.
+/// The free gacha spin on the menu: a spin is free once per span since the last one. Until then
+/// the menu shows the countdown, and the pop-ups offer a reminder notification or skipping the
+/// wait with a video.
 /// </summary>
 public class GachaControl : MonoBehaviour
 {
     [SerializeField]
     private float spanHours = 6f;
-    [SerializeField]
-    private int[] spinCoins = { 25, 50, 100 };
 
     [SerializeField]
     private Text counterText;
@@ -89,35 +88,18 @@ public class GachaControl : MonoBehaviour
     }
 
     /// <summary>
-    /// The gacha button: spins when free, else opens the skip pop-up (a video is ready) or the
-    /// reminder pop-up.
+    /// The gacha button while the spin is not free yet: the skip pop-up when a video is ready,
+    /// else the reminder pop-up. (The spin itself is not among the game's scripts.)
     /// </summary>
     public void ButtonGacha()
     {
         if (GetTimeLeft() <= TimeSpan.Zero)
         {
-            Spin();
+            return;
         }
-        else if (gameManager.IsRewardedVideoLoaded())
-        {
-            skipButtonYes.interactable = true;
-            popUpSkip.SetActive(true);
-        }
-        else
-        {
-            popUpRemind.SetActive(true);
-        }
+        skipButtonYes.interactable = gameManager.IsRewardedVideoLoaded();
+        (skipButtonYes.interactable ? popUpSkip : popUpRemind).SetActive(true);
         SoundManager.Play("guiTap");
-    }
-
-    private void Spin()
-    {
-        gameManager.playerData.lastGachaSpinDate = DateTime.UtcNow;
-        gameManager.playerData.gachaOpenCount++;
-        gameManager.SetMoney(spinCoins[UnityEngine.Random.Range(0, spinCoins.Length)]);
-        gameManager.SavePlayerData();
-        Init();
-        pushNotificationManager.GachaShedule(GetGachaSpan());
     }
 
     /// <summary>
@@ -151,7 +133,6 @@ public class GachaControl : MonoBehaviour
         gameManager.ShowRewardedVideo(() =>
         {
             gameManager.playerData.lastGachaSpinDate = DateTime.UtcNow - GetGachaSpan();
-            pushNotificationManager.ClearGachaShedule();
             Init();
             ButtonSkipNo();
         }, "GachaSkip");
