@@ -72,10 +72,10 @@ public static partial class SceneBuilder
         canvas = Go("Canvas");
         Transform c = canvas.transform;
 
-        // The game starts in the GamePlay state (the enum's first value): its window is shown,
+        // The game starts in the Menu state (the enum's first value): its window is shown,
         // every other window waits inactive.
-        gamePlayPanel = Ui("GamePlay", c);
-        menuPanel = Ui("Menu", c, false);
+        gamePlayPanel = Ui("GamePlay", c, false);
+        menuPanel = Ui("Menu", c);
         alwaysPanel = Ui("Always", c);
         weaponsPanel = Ui("Weapons", c, false);
         achivPanel = Ui("Achivments", c, false);

@@ -1,7 +1,7 @@
 public enum GuiState
 {
-    GamePlay,
     Menu,
+    GamePlay,
     Weapons,
     Achivments,
     About,

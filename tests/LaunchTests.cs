@@ -12,6 +12,6 @@ public class LaunchTests
         var gm = TestGame.Find<GameManager>();
         Assert.Equal(100, gm.playerData.coins);
         Assert.True(gm.playerData.swipeTutor);
-        Assert.Equal(GuiState.GamePlay, TestGame.Find<GuiManager>().GetCurrentGuiState());
+        Assert.Equal(GuiState.Menu, TestGame.Find<GuiManager>().GetCurrentGuiState());
     }
 }

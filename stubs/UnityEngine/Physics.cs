@@ -224,8 +224,9 @@ namespace UnityEngine
         {
             if (!Moves)
             {
+                // A kinematic or held body keeps no speed (as PhysX does), so a body let go again starts at rest.
                 force = torque = impulse = angImpulse = Vector3.zero;
-                if (!isKinematic) { velocity = Vector3.zero; angularVelocity = Vector3.zero; }
+                velocity = Vector3.zero; angularVelocity = Vector3.zero;
                 return;
             }
             float m = Math.Max(mass, 1e-4f);
