@@ -134,6 +134,13 @@ public class PrizesTests
         Assert.NotNull(Field<Coroutine>(gacha, "counter"));
         TestGame.Run("call GuiManager.ButtonPlay");
         Assert.Null(Field<Coroutine>(gacha, "counter"));
+
+        // An open pop-up whose wait runs out closes itself.
+        Gm.playerData.lastGachaSpinDate = DateTime.UtcNow.AddHours(-6).AddSeconds(1.5);
+        TestGame.Run("call GachaControl.ButtonGacha");
+        Assert.True(Field<GameObject>(gacha, "popUpSkip").activeSelf);
+        WaitReal(2.5);
+        Assert.False(Field<GameObject>(gacha, "popUpSkip").activeSelf);
     }
 
     [Fact]
@@ -165,9 +172,10 @@ public class PrizesTests
     }
 
     [Fact]
-    public void ThrowMilestonesFireAtExactCounts()
+    public void ThrowAndVisitMilestonesFireAtExactCounts()
     {
         TestGame.Start();
+        Gm.playerData.gameVisit = 19;
         TestGame.Run("call GuiManager.ButtonSetDisclaimer false", "wait 1");
         Gm.playerData.throws = 49;
         Gm.playerData.rowThrows = 29;
@@ -176,5 +184,8 @@ public class PrizesTests
         Assert.Equal(AchivmentState.Closed, Achs[0].state);
         Assert.Equal(AchivmentState.Open, Achs[1].state);
         Assert.Equal(AchivmentState.Open, Achs[16].state);
+        TestGame.Run("wait 1");
+        Assert.Equal(20, Gm.playerData.gameVisit);
+        Assert.Equal(AchivmentState.Open, Achs[17].state);
     }
 }
