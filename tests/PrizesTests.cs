@@ -64,7 +64,11 @@ public class PrizesTests
     [Fact]
     public void DailyPrizeCycleTimerAndReset()
     {
-        StartReturning();
+        // Not during the swipe tutorial.
+        TestGame.Start();
+        TestGame.Run("focus on");
+        Assert.Equal(GuiState.Menu, Gui.GetCurrentGuiState());
+        Gm.playerData.swipeTutor = false;
         // Day 9: slot 2 of the second round; the knife slot pays coins after the first cycle,
         // later slots are labelled from day 11.
         Gm.playerDataU4.dailyPrizeDay = 9;
