@@ -37,6 +37,7 @@ public static partial class SceneBuilder
         BuildExtras();
         BuildCloud();
         BuildShops();
+        BuildPrizes();
         Fill();
     }
 
