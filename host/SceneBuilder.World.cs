@@ -245,7 +245,7 @@ public static partial class SceneBuilder
             Set(kc, "swipeForceDeadZone", 3f);
             Set(kc, "minTrailSwipe", 10f);
             Set(kc, "forceRatio", 5.3f);
-            Set(kc, "torqueRatio", 7.8f);
+            Set(kc, "torqueRatio", 8f);
             Set(kc, "minLeftThrustAngle", -35f);
             Set(kc, "maxLeftThrustAngle", 35f);
             Set(kc, "minRightThrustAngle", -35f);
