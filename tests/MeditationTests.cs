@@ -1,0 +1,123 @@
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>Meditation throws and moving between modes, as the host runs them.</summary>
+public class MeditationTests
+{
+    const string Throw = "swipe 540 312 540 1100";   // a moderate straight swipe: one turn, sticks
+    const string ThrowBack = "swipe 540 312 542 1100"; // the same, turning the other way
+    const string Weak = "swipe 540 312 540 800";     // lands about 80 degrees off: falls
+
+    static T Get<T>(object o, string name)
+    {
+        for (var t = o.GetType(); t != null; t = t.BaseType)
+        {
+            var f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+            if (f != null) return (T)f.GetValue(o);
+            var p = t.GetProperty(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+            if (p != null) return (T)p.GetValue(o);
+        }
+        throw new System.MissingMemberException(name);
+    }
+
+    static void Set(object o, string name, object v)
+    {
+        o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(o, v);
+    }
+
+    /// <summary>First launch, OK on the disclaimer: Meditation play with the knife on the platform.</summary>
+    static GameManager Play()
+    {
+        TestGame.Start();
+        TestGame.Run("call GuiManager.ButtonSetDisclaimer false");
+        return TestGame.Find<GameManager>();
+    }
+
+    static string CurrentText() { return Get<Text>(TestGame.Find<GuiManager>(), "currentNumber").text; }
+
+    [Fact]
+    public void ThrowThatSticksScoresAPointThatFliesToTheCounter()
+    {
+        var gm = Play();
+        int thrusts = 0, forced = 0, finished = 0;
+        EventManager.onKnifeThrusted += (p, n) => thrusts++;
+        EventManager.onKnifeForced += () => forced++;
+        EventManager.onFinishAnimation += t => finished++;
+        Assert.Equal(GameState.GamePlay, gm.gameState);
+
+        TestGame.Run(Throw, "wait 2.7");
+
+        Assert.Equal(1, forced);
+        Assert.Equal(1, thrusts);
+        Assert.True(finished >= 1);
+        Assert.Equal(1, gm.CurrentNumberStat);
+        Assert.Equal("1", CurrentText());
+        Assert.Equal(GameState.GamePlay, gm.gameState);
+    }
+
+    [Fact]
+    public void EachFullTurnInTheAirScoresATurnPoint()
+    {
+        var gm = Play();
+        TestGame.Run(Throw, "wait 2.7");
+        int turns = 0;
+        EventManager.onKnifeTurned += () => turns++;
+
+        TestGame.Run(ThrowBack, "wait 2.7");
+
+        Assert.Equal(1, turns);
+        Assert.Equal(3, gm.CurrentNumberStat); // 1 + a turn point + a thrust point
+    }
+
+    [Fact]
+    public void ThrowThatFallsEndsTheRoundPaysTheSeriesAndKeepsTheRecord()
+    {
+        var gm = Play();
+        gm.playerData.newModsTutor = false; // the record notice waits for the tutorials
+        var notify = Get<GameObject>(TestGame.Find<GuiManager>(), "newRecordNotify");
+        TestGame.Run(Throw, "wait 2.7", ThrowBack, "wait 2.7");
+        Assert.Equal(3, gm.CurrentNumberStat);
+        int gameOvers = 0;
+        EventManager.onGameOver += (ref Collider c) => gameOvers++;
+
+        TestGame.Run(Weak, "wait 0.8");
+
+        Assert.Equal(1, gameOvers);
+        Assert.Equal(GameState.GameOver, gm.gameState);
+        Assert.Equal(103, gm.Coins);
+        Assert.Equal(3, gm.playerData.meditationMaxThrust);
+        Assert.Equal("3", Get<Text>(TestGame.Find<GuiManager>(), "bestNumber").text);
+        Assert.True(notify.activeSelf);
+
+        TestGame.Run("wait 1");
+        Assert.Equal(GameState.GamePlay, gm.gameState);
+        Assert.Equal(0, gm.CurrentNumberStat);
+
+        // A lower series pays out but keeps the record; a throw landing on the handle falls too.
+        TestGame.Run(Throw, "wait 2.7", "swipe 540 312 540 935", "wait 1.5");
+        Assert.Equal(2, gameOvers);
+        Assert.Equal(105, gm.Coins); // the series of 2 (a turn and a stick) is paid
+        Assert.Equal(3, gm.playerData.meditationMaxThrust);
+    }
+
+    [Fact]
+    public void EightSticksStartTheGoldenRushThatDrains()
+    {
+        var gm = Play();
+        for (int i = 0; i < 8; i++) TestGame.Run(i % 2 == 0 ? Throw : ThrowBack, "wait 2.7");
+        Assert.True(Get<bool>(gm, "inZenCombo"));
+        Assert.Equal(2, Get<int>(gm, "comboRatio"));
+        Assert.Equal(Get<Material>(gm, "goldMaterial").name, TestGame.Find<KnifeControl>().GetComponent<Renderer>().material.name);
+        int points = gm.CurrentNumberStat;
+
+        TestGame.Run(Throw, "wait 2.7");
+        Assert.Equal(points + 4, gm.CurrentNumberStat); // double points for the turn and the stick
+        Assert.InRange(Get<int>(gm, "ComboBars"), 3, 7);
+
+        TestGame.Run(Weak, "wait 0.8");
+        Assert.False(Get<bool>(gm, "inZenCombo"));
+    }
+}
