@@ -120,4 +120,80 @@ public class MeditationTests
         TestGame.Run(Weak, "wait 0.8");
         Assert.False(Get<bool>(gm, "inZenCombo"));
     }
+
+    [Fact]
+    public void SmilesFollowTheFailStreak()
+    {
+        var gm = Play();
+        gm.playerData.buyNewKnifeTutor = false; // no faces during the buy-knife tutorial
+        Image face = Get<Image>(TestGame.Find<GuiManager>(), "smileImage");
+        TestGame.Run(Throw, "wait 2.7");
+        for (int i = 0; i < 5; i++) TestGame.Run(Weak, "wait 1.5");
+        Assert.Contains(face.sprite, Get<Sprite[]>(gm, "badSmiles")); // the fifth fail in a row
+
+        TestGame.Run(Throw, "wait 2.7");
+        Assert.Contains(face.sprite, Get<Sprite[]>(gm, "goodSmiles")); // a stick after five fails
+
+        Set(gm, "smileGameOverCount", 9);
+        TestGame.Run(Weak, "wait 1.5");
+        Assert.Contains(face.sprite, Get<Sprite[]>(gm, "veryBadSmiles")); // the tenth fail in a row
+    }
+
+    [Fact]
+    public void MovingBetweenModesAndPopUps()
+    {
+        var gm = Play();
+        var gui = TestGame.Find<GuiManager>();
+        gm.playerData.swipeTutor = false;
+        gm.playerData.newModsTutor = false;
+        TestGame.Run(Throw, "wait 2.7");
+
+        // The app paused during play shows the pause pop-up.
+        var pause = Get<GameObject>(gui, "popUpPause");
+        TestGame.Run("pause", "resume");
+        Assert.True(pause.activeSelf);
+        TestGame.Run("call GuiManager.ButtonPauseOk", "wait 1");
+
+        // A new version and a cloud save found during play wait for a clear menu.
+        TestGame.Run("call GameManager.NeedNewVersion", "call GameManager.NeedCloudRestorePopUp");
+        Assert.False(Get<Transform>(gui, "popUpNewVersion").gameObject.activeSelf);
+        TestGame.Run("key escape");
+        Assert.Equal(GuiState.Menu, gui.GetCurrentGuiState());
+        Assert.Equal(GameState.Menu, gm.gameState);
+        Assert.True(Get<Transform>(gui, "popUpNewVersion").gameObject.activeSelf);
+        Assert.True(Get<Transform>(gui, "popUpRestoreCloudSave").gameObject.activeSelf);
+
+        // The mode cycle: Meditation, Endless, Trees, Target.
+        var modes = new List<GameMode>();
+        foreach (var next in new[] { true, true, true, true, false })
+        {
+            TestGame.Run("call GuiManager.ButtonSwitchMode " + next);
+            modes.Add(gm.GetGeneratorMode());
+        }
+        Assert.Equal(new[] { GameMode.Endless, GameMode.Trees, GameMode.Target, GameMode.Meditation, GameMode.Target }, modes);
+
+        // Play in Trees; above the revive height a failed throw offers the revive pop-up.
+        TestGame.Run("call GuiManager.ButtonSwitchMode false", "call GuiManager.ButtonPlay");
+        Assert.Equal(GameState.GamePlay, gm.gameState);
+        Assert.Equal(GameMode.Trees, gm.GetGeneratorMode());
+        Set(gm, "treesReviveAvailableHeight", 0);
+        var revive = Get<Transform>(gui, "popUpReviveToReward").gameObject;
+        TestGame.Run(Weak, "wait 7");
+        Assert.True(revive.activeSelf);
+        TestGame.Run("call GameManager.ButtonReviveYes", "wait 0.2");
+        Assert.Equal(GameState.GamePlay, gm.gameState);
+        Assert.Equal(1, Get<int>(gm, "reviveCount"));
+        TestGame.Run("wait 1");
+        Assert.False(revive.activeSelf);
+        TestGame.Run(Weak, "wait 7");
+        Assert.True(revive.activeSelf);
+        TestGame.Run("call GameManager.ButtonReviveNo", "wait 0.2");
+        Assert.Equal(0, Get<int>(gm, "reviveCount"));
+
+        // Restart puts the knife back on its spawn point.
+        Vector3 start = TestGame.Find<KnifeControl>().transform.position;
+        TestGame.Run(Weak, "wait 0.3", "call GuiManager.ButtonRestart");
+        Assert.Equal(start, TestGame.Find<KnifeControl>().transform.position);
+        Assert.Equal(GameState.GamePlay, gm.gameState);
+    }
 }
