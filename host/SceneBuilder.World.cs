@@ -254,22 +254,7 @@ public static partial class SceneBuilder
             Set(kc, "maxAngularVelocity", 20f);
             Set(kc, "curve", Linear(0.3f));
             string ctl;
-            if (special.TryGetValue(names[i], out ctl))
-            {
-                if (ctl == "GlassSwordControl")
-                {
-                    Transform chunks = Go("GlassChunks", w).transform;
-                    for (int k = 0; k < 3; k++)
-                    {
-                        GameObject ch = Go("Chunk" + k, chunks);
-                        ch.AddComponent<Rigidbody>().isKinematic = true;
-                        Box(ch, Vector3.zero, Vector3.one);
-                    }
-                    Component gs = Add(w, ctl);
-                    Set(gs, "glassChunksTr", chunks);
-                }
-                else Add(w, ctl);
-            }
+            if (special.TryGetValue(names[i], out ctl)) SpecialWeapon(w, ctl);
             weapons.Add(w.transform);
         }
         Set(gameManager, "weapons", weapons);
