@@ -111,6 +111,9 @@ public class MeditationTests
         Assert.True(Get<bool>(gm, "inZenCombo"));
         Assert.Equal(2, Get<int>(gm, "comboRatio"));
         Assert.Equal(Get<Material>(gm, "goldMaterial").name, TestGame.Find<KnifeControl>().GetComponent<Renderer>().material.name);
+        var sound = TestGame.Find<SoundController>();
+        Assert.NotNull(Get<int?>(sound, "goldenRushThemeLink"));
+        Assert.Null(Get<int?>(sound, "mainThemeLink"));
         int points = gm.CurrentNumberStat;
 
         TestGame.Run(Throw, "wait 2.7");
@@ -119,6 +122,7 @@ public class MeditationTests
 
         TestGame.Run(Weak, "wait 0.8");
         Assert.False(Get<bool>(gm, "inZenCombo"));
+        Assert.Null(Get<int?>(sound, "goldenRushThemeLink"));
     }
 
     [Fact]
