@@ -33,6 +33,7 @@ public static partial class SceneBuilder
         BuildAchievements();
         BuildDailyPrize();
         BuildWorld();
+        BuildModes();
         BuildWeapons();
         BuildExtras();
         Fill();
