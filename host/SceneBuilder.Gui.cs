@@ -31,7 +31,7 @@ public static partial class SceneBuilder
         gameManagerGo = Go("GameManager");
         gameManager = gameManagerGo.AddComponent<GameManager>();
         Set(gameManager, "idleTutorPause", 6f);
-        Set(gameManager, "treesReviveAvailableHeight", 10);
+        Set(gameManager, "treesReviveAvailableHeight", 2);
         Set(gameManager, "shareNewRecordReward", 50);
         Set(gameManager, "goodSmiles", new[] { Sprite("smileGood0"), Sprite("smileGood1") });
         Set(gameManager, "badSmiles", new[] { Sprite("smileBad0"), Sprite("smileBad1") });

@@ -16,6 +16,12 @@ public static partial class SceneBuilder
         floor.transform.position = new Vector3(0, -40, 0);
         Box(floor, Vector3.zero, new Vector3(100000, 10, 50));
 
+        // The golden bag goes on a platform's first child (its model, or the moving part).
+        foreach (Transform platform in world.Find("Endless")) Go("Model", platform);
+
+        // Stuff is scenery placed in the throws' arcs (StuffControl holds its size only).
+        foreach (Transform st in world.Find("EndlessStuff")) Object.DestroyImmediate(st.GetComponent<BoxCollider>());
+
         // A throw is forced once the knife's height trigger leaves the surface it stood on.
         foreach (Transform grp in world.Find("Trees")) Platform(grp.GetChild(0).gameObject);
         foreach (string side in new[] { "TreesTrunkLeft", "TreesTrunkRight" })

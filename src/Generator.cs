@@ -1002,7 +1002,7 @@ public class Generator : MonoBehaviour
         // The stored flag height is in units of 30 world units; SaveFlagPos divides by the same
         // 30. A height below 1 shows no flag.
         treesFlag.position = new Vector3(treesFlag.position.x, flagY * 30, treesFlag.position.z);
-        TextMesh t = treesFlag.GetComponentInChildren<TextMesh>();
+        TextMesh t = treesFlag.GetComponentInChildren<TextMesh>(true);
         t.text = string.Format("{0}", (int)flagY);
         treesFlag.gameObject.SetActive(true);
     }
