@@ -148,6 +148,10 @@ public class ModesTests
         TestGame.Run("swipe 540 312 540 607", "wait 2.5");
         Assert.Equal(10f, gm.GetKnifePositionY(), 1);
         Assert.Equal(0, gm.CurrentNumberStat);
+        // The new round shows the flag at the best height.
+        var flag = Field<Transform>(TestGame.Find<Generator>(), "treesFlag");
+        Assert.True(flag.gameObject.activeSelf);
+        Assert.Equal("2", flag.GetComponentInChildren<TextMesh>().text);
     }
 
     [Fact]
