@@ -10,6 +10,7 @@ public class MeditationTests
     const string Throw = "swipe 540 312 540 1100";   // a moderate straight swipe: one turn, sticks
     const string ThrowBack = "swipe 540 312 542 1100"; // the same, turning the other way
     const string Weak = "swipe 540 312 540 800";     // lands about 80 degrees off: falls
+    const string Aside = "swipe 540 312 700 500";    // Trees: low to the side, past the branch to the floor
 
     static T Get<T>(object o, string name)
     {
@@ -182,14 +183,14 @@ public class MeditationTests
         Assert.Equal(GameMode.Trees, gm.GetGeneratorMode());
         Set(gm, "treesReviveAvailableHeight", 0);
         var revive = Get<Transform>(gui, "popUpReviveToReward").gameObject;
-        TestGame.Run(Weak, "wait 7");
+        TestGame.Run(Aside, "wait 7");
         Assert.True(revive.activeSelf);
         TestGame.Run("call GameManager.ButtonReviveYes", "wait 0.2");
         Assert.Equal(GameState.GamePlay, gm.gameState);
         Assert.Equal(1, Get<int>(gm, "reviveCount"));
         TestGame.Run("wait 1");
         Assert.False(revive.activeSelf);
-        TestGame.Run(Weak, "wait 7");
+        TestGame.Run(Aside, "wait 7");
         Assert.True(revive.activeSelf);
         TestGame.Run("call GameManager.ButtonReviveNo", "wait 0.2");
         Assert.Equal(0, Get<int>(gm, "reviveCount"));
