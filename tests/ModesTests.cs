@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
@@ -164,12 +165,14 @@ public class ModesTests
         Assert.Equal(GameMode.Target, gm.GetGeneratorMode());
         var board = TestGame.Find<TargetControl>().transform;
         var chest = TestGame.Find<TargetChestControl>();
+        var bars = Field<Transform[]>(TestGame.Find<TargetChestCounterControl>(), "bars");
         var heights = new HashSet<float>();
         for (int i = 1; i <= 8; i++)
         {
             heights.Add(board.position.y);
             TestGame.Run("swipe 540 312 647 648", "wait 1.7");
             Assert.Equal(i, gm.Attempt);
+            Assert.Equal(i, bars.Count(b => b.gameObject.activeSelf));
             TestGame.Run("wait 0.8");
         }
         Assert.Equal(8, heights.Count);
