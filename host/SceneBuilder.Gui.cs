@@ -24,6 +24,8 @@ public static partial class SceneBuilder
         shopGo.AddComponent<ShopManager>();
         achivGo = Go("AchivmentsManager");
         achivGo.AddComponent<AchivmentsManager>();
+        // Generator handles a mode switch before GameManager, which then shows the new mode's best.
+        Go("Generator").AddComponent<Generator>();
     }
 
     static void BuildGameManager()

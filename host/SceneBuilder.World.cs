@@ -58,8 +58,8 @@ public static partial class SceneBuilder
 
     static void BuildGenerator()
     {
-        GameObject genGo = Go("Generator");
-        Generator gen = genGo.AddComponent<Generator>();
+        Generator gen = UnityEngine.Object.FindObjectOfType<Generator>();
+        GameObject genGo = gen.gameObject;
         Transform world = genGo.transform;
 
         // Endless: random platforms, stuff, obstacles, coins, background, the TV and the golden bag.

@@ -168,14 +168,20 @@ public class MeditationTests
         Assert.True(Get<Transform>(gui, "popUpNewVersion").gameObject.activeSelf);
         Assert.True(Get<Transform>(gui, "popUpRestoreCloudSave").gameObject.activeSelf);
 
-        // The mode cycle: Meditation, Endless, Trees, Target.
+        // The mode cycle: Meditation, Endless, Trees, Target; each shows its own best.
+        gm.playerData.endlessTotalObjects = 11;
+        gm.playerData.treesMaxHeight = 22;
+        gm.playerData.targetMaxCombo = 33;
         var modes = new List<GameMode>();
+        var bests = new List<string>();
         foreach (var next in new[] { true, true, true, true, false })
         {
             TestGame.Run("call GuiManager.ButtonSwitchMode " + next);
             modes.Add(gm.GetGeneratorMode());
+            bests.Add(Get<Text>(gui, "bestNumber").text);
         }
         Assert.Equal(new[] { GameMode.Endless, GameMode.Trees, GameMode.Target, GameMode.Meditation, GameMode.Target }, modes);
+        Assert.Equal(new[] { "11", "22", "33", gm.playerData.meditationMaxThrust.ToString(), "33" }, bests);
 
         // Play in Trees; above the revive height a failed throw offers the revive pop-up.
         TestGame.Run("call GuiManager.ButtonSwitchMode false", "call GuiManager.ButtonPlay");

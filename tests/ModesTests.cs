@@ -99,6 +99,8 @@ public class ModesTests
         {
             Transform last = active.FindLast(t => t.parent == endless);
             weapon.position = last.position + Vector3.right * 90;
+            Collider hit = last.GetComponent<Collider>();
+            EventManager.NewThrust(ref hit, true);
             EventManager.KnifeThrusted(last.position, true);
         }
         Assert.True(Field<int>(gen, "genCountEndless") > 10);
