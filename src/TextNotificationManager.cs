@@ -1,27 +1,14 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using Scripts.Utilities;
 using UnityEngine.UI;
 
 /// <summary>
 /// Shows short text notifications (e.g. an unlocked achievement) one after another.
 /// </summary>
-public class TextNotificationManager : MonoBehaviour
+public class TextNotificationManager : Singleton<TextNotificationManager>
 {
-    private static TextNotificationManager instance;
-
-    public static TextNotificationManager Instance
-    {
-        get
-        {
-            if (instance == null)
-            {
-                instance = FindObjectOfType<TextNotificationManager>();
-            }
-            return instance;
-        }
-    }
-
     [SerializeField]
     private GameObject notification;
     [SerializeField]
@@ -33,11 +20,6 @@ public class TextNotificationManager : MonoBehaviour
 
     private readonly Queue<KeyValuePair<string, bool>> queue = new Queue<KeyValuePair<string, bool>>();
     private Coroutine showCoroutine;
-
-    private void Awake()
-    {
-        instance = this;
-    }
 
     private void OnDisable()
     {

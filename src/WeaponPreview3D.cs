@@ -1,25 +1,12 @@
 using UnityEngine;
+using Scripts.Utilities;
 
 /// <summary>
 /// The 3D view of the weapon chosen in the weapons shop. A weapon not yet available is shown
 /// closed (with the lock), the weapon in use with the selected mark.
 /// </summary>
-public class WeaponPreview3D : MonoBehaviour
+public class WeaponPreview3D : Singleton<WeaponPreview3D>
 {
-    private static WeaponPreview3D instance;
-
-    public static WeaponPreview3D Instance
-    {
-        get
-        {
-            if (instance == null)
-            {
-                instance = FindObjectOfType<WeaponPreview3D>();
-            }
-            return instance;
-        }
-    }
-
     [SerializeField]
     private GameObject preview;
     /// <summary>
@@ -33,11 +20,6 @@ public class WeaponPreview3D : MonoBehaviour
     private GameObject selectedMark;
 
     private int curIndex = -1;
-
-    private void Awake()
-    {
-        instance = this;
-    }
 
     public void Enable()
     {
