@@ -42,7 +42,11 @@ public class FirebaseStorageControl : MonoBehaviour
     private void Start()
     {
         // The cloud account is this install's own id, made once and kept in PlayerPrefs.
-        if (string.IsNullOrEmpty(PlayerPrefs.GetString("deviceId"))) { PlayerPrefs.SetString("deviceId", Guid.NewGuid().ToString("N")); PlayerPrefs.Save(); }
+        if (string.IsNullOrEmpty(PlayerPrefs.GetString("deviceId")))
+        {
+            PlayerPrefs.SetString("deviceId", Guid.NewGuid().ToString("N"));
+            PlayerPrefs.Save();
+        }
         Init(PlayerPrefs.GetString("deviceId"));
     }
 
