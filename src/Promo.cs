@@ -31,12 +31,6 @@ namespace Scripts.Data
                 return;
             }
 
-            if (gameManager.playerDataU2.promocodes.Contains(code))
-            {
-                guiManager.PromoCallback(PromoResult.AlreadyUse);
-                return;
-            }
-
             WaitResultExit();
             waitResult = StartCoroutine(WaitResult(code));
         }
@@ -58,6 +52,13 @@ namespace Scripts.Data
             var task = FirebaseDatabase.DefaultInstance.GetReference("Promo/" + code).GetValueAsync();
             yield return new WaitUntil(() => task.IsCompleted);
             waitResult = null;
+
+            // The answer always comes after the check has started, so the caller's loading sign goes off.
+            if (gameManager.playerDataU2.promocodes.Contains(code))
+            {
+                guiManager.PromoCallback(PromoResult.AlreadyUse);
+                yield break;
+            }
 
             int coins = 0;
             if (!task.IsFaulted && !task.IsCanceled && task.Result != null && task.Result.Value != null)

@@ -179,6 +179,7 @@ public class CloudTests
             TestGame.Run("call GuiManager.ButtonPromoCodeExit", "wait 1", "call GuiManager.ButtonPromoCodePopUp",
                          "call InputField.set_text " + code, "call GuiManager.ButtonPromoCodeApply", "wait 0.5");
             Assert.Equal(answer, Text("promoResultText"));
+            Assert.False(Priv<GameObject>(TestGame.Find<GuiManager>(), "promoLoading").activeSelf);
         }
         Assert.Equal(300, gm.Coins);
     }

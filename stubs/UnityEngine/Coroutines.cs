@@ -17,7 +17,7 @@ namespace UnityEngine
 
     public sealed class WaitForFixedUpdate : YieldInstruction { }
 
-    /// <summary>Nested like an IEnumerator: the coroutine waits while keepWaiting is true.</summary>
+    /// <summary>The coroutine waits while keepWaiting is true, checked from the next frame on.</summary>
     public abstract class CustomYieldInstruction : IEnumerator
     {
         public abstract bool keepWaiting { get; }
@@ -77,6 +77,7 @@ namespace UnityEngine
                 bool ready;
                 if (c.wait is WaitForSeconds) ready = Time.time >= c.resumeAt - 1e-4f;
                 else if (c.wait is Coroutine co) ready = co.done;
+                else if (c.wait is CustomYieldInstruction cy) ready = !cy.keepWaiting;
                 else ready = true;
                 if (ready) c.Step();
             }
@@ -103,7 +104,8 @@ namespace UnityEngine
                     continue;
                 }
                 var y = top.Current;
-                if (y is IEnumerator nested) { stack.Push(nested); continue; }
+                // A wait is first checked on the next frame, after Update, even when already over.
+                if (y is IEnumerator nested && !(y is CustomYieldInstruction)) { stack.Push(nested); continue; }
                 wait = y;
                 if (y is WaitForSeconds ws) resumeAt = Time.time + ws.seconds;
                 lastFrame = World.frame;
