@@ -55,7 +55,7 @@ public static class GameHost
                 default: Print(Usage); break;
             }
         }
-        catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException)
+        catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException || e is InvalidCastException || e is ArgumentException)
         {
             Print(Usage);
         }

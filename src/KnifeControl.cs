@@ -209,7 +209,10 @@ public class KnifeControl : MonoBehaviour {
             float delta = thisTransform.eulerAngles.z - lastAngleZ;
             lastAngleZ += delta;
             turnAngle += delta > 180 ? delta - 360 : delta < -180 ? delta + 360 : delta;
-            if (turnAngle >= 360 || turnAngle <= -360) { turnAngle %= 360; EventManager.KnifeTurned(); }
+            if (turnAngle >= 360 || turnAngle <= -360) {
+                turnAngle %= 360;
+                EventManager.KnifeTurned();
+            }
         }
         // The trail fades once vertical speed falls inside (-20, 20), near the top of the arc. It
         // does this once per throw.
@@ -250,7 +253,8 @@ public class KnifeControl : MonoBehaviour {
         }
 
         thisRig.isKinematic = false;
-        turnAngle = 0; lastAngleZ = thisTransform.eulerAngles.z;
+        turnAngle = 0;
+        lastAngleZ = thisTransform.eulerAngles.z;
         thisRig.AddForce(finalForce, ForceMode.Impulse);
 
         // Direction.Left = 0, Direction.Right = 1

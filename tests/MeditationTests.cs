@@ -183,7 +183,8 @@ public class MeditationTests
         Assert.Equal(new[] { GameMode.Endless, GameMode.Trees, GameMode.Target, GameMode.Meditation, GameMode.Target }, modes);
         Assert.Equal(new[] { "11", "22", "33", gm.playerData.meditationMaxThrust.ToString(), "33" }, bests);
 
-        // Play in Trees; above the revive height a failed throw offers the revive pop-up.
+        // Play in Trees; above the revive height a failed throw offers the revive pop-up (its yes
+        // is in the Trees test); no ends the round.
         TestGame.Run("call GuiManager.ButtonSwitchMode false", "call GuiManager.ButtonPlay");
         Assert.Equal(GameState.GamePlay, gm.gameState);
         Assert.Equal(GameMode.Trees, gm.GetGeneratorMode());
@@ -191,15 +192,9 @@ public class MeditationTests
         var revive = Get<Transform>(gui, "popUpReviveToReward").gameObject;
         TestGame.Run(Aside, "wait 7");
         Assert.True(revive.activeSelf);
-        TestGame.Run("call GameManager.ButtonReviveYes", "wait 0.2");
-        Assert.Equal(GameState.GamePlay, gm.gameState);
-        Assert.Equal(1, Get<int>(gm, "reviveCount"));
-        TestGame.Run("wait 1");
+        TestGame.Run("call GameManager.ButtonReviveNo", "wait 0.5");
         Assert.False(revive.activeSelf);
-        TestGame.Run(Aside, "wait 7");
-        Assert.True(revive.activeSelf);
-        TestGame.Run("call GameManager.ButtonReviveNo", "wait 0.2");
-        Assert.Equal(0, Get<int>(gm, "reviveCount"));
+        Assert.Equal(GameState.GamePlay, gm.gameState);
 
         // Restart puts the knife back on its spawn point.
         Vector3 start = TestGame.Find<KnifeControl>().transform.position;

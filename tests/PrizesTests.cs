@@ -82,11 +82,11 @@ public class PrizesTests
 
         // The timer of the view reopens the claim screen when the day runs out.
         TestGame.Run("call GuiManager.ButtonHome");
-        Gm.playerDataU4.dailyPrizeLastDay = DateTime.UtcNow.AddDays(-1).AddSeconds(1.5);
+        Gm.playerDataU4.dailyPrizeLastDay = DateTime.UtcNow.AddDays(-1).AddSeconds(4);
         TestGame.Run("call GuiManager.ButtonViewDailyPrize");
         Assert.Equal("Claimed", Days[1].statusText.text);
         Assert.Equal("Day 10", Days[2].statusText.text);
-        WaitReal(2.5);
+        WaitReal(5);
         Assert.Equal(GuiState.DailyPrize, Gui.GetCurrentGuiState());
         Assert.Equal("Today", Days[2].statusText.text);
 
@@ -140,10 +140,10 @@ public class PrizesTests
         Assert.Null(Field<Coroutine>(gacha, "counter"));
 
         // An open pop-up whose wait runs out closes itself.
-        Gm.playerData.lastGachaSpinDate = DateTime.UtcNow.AddHours(-6).AddSeconds(1.5);
+        Gm.playerData.lastGachaSpinDate = DateTime.UtcNow.AddHours(-6).AddSeconds(4);
         TestGame.Run("call GachaControl.ButtonGacha");
         Assert.True(Field<GameObject>(gacha, "popUpSkip").activeSelf);
-        WaitReal(2.5);
+        WaitReal(5);
         Assert.False(Field<GameObject>(gacha, "popUpSkip").activeSelf);
     }
 

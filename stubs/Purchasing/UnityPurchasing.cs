@@ -129,7 +129,7 @@ namespace UnityEngine.Purchasing
                 string purchaseJson = JsonConvert.SerializeObject(new Dictionary<string, object>
                 {
                     { "orderId", transactionId },
-                    { "packageName", "com.examplestudio.flippyknife" },
+                    { "packageName", "test.package" },
                     { "productId", product.definition.id },
                     { "purchaseTime", DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() },
                     { "purchaseState", 0 },

@@ -7,9 +7,27 @@ namespace Assets.Scripts.Tools
 {
     public class BinarySerializer: ISerializer, Serializers.IMyDataSerializer
     {
-        public string Serialize(object data) { using (var stream = new MemoryStream()) { new BinaryFormatter().Serialize(stream, data); return Convert.ToBase64String(stream.ToArray()); } }
-        public object Deserialize(string data, Type type) { using (var stream = new MemoryStream(Convert.FromBase64String(data))) { return new BinaryFormatter().Deserialize(stream); } }
-        public T Deserialize<T>(string data) => (T)Deserialize(data, typeof(T));
+        public string Serialize(object data)
+        {
+            using (var stream = new MemoryStream())
+            {
+                new BinaryFormatter().Serialize(stream, data);
+                return Convert.ToBase64String(stream.ToArray());
+            }
+        }
+
+        public object Deserialize(string data, Type type)
+        {
+            using (var stream = new MemoryStream(Convert.FromBase64String(data)))
+            {
+                return new BinaryFormatter().Deserialize(stream);
+            }
+        }
+
+        public T Deserialize<T>(string data)
+        {
+            return (T)Deserialize(data, typeof(T));
+        }
 
         public void Serialize(string fullFilePath, string key, PlayerData data)
         {

@@ -6,9 +6,20 @@ namespace Assets.Scripts.Tools
 {
     public class JsonSerializer : ISerializer, Serializers.IMyDataSerializer
     {
-        public string Serialize(object data) => JsonUtility.ToJson(data, false);
-        public object Deserialize(string data, Type type) => JsonUtility.FromJson(data, type);
-        public T Deserialize<T>(string data) => JsonUtility.FromJson<T>(data);
+        public string Serialize(object data)
+        {
+            return JsonUtility.ToJson(data, false);
+        }
+
+        public object Deserialize(string data, Type type)
+        {
+            return JsonUtility.FromJson(data, type);
+        }
+
+        public T Deserialize<T>(string data)
+        {
+            return JsonUtility.FromJson<T>(data);
+        }
 
         public void Serialize(string fullFilePath, string key, PlayerData data)
         {
