@@ -3,11 +3,8 @@ namespace Firebase.Analytics
 {
     public static class FirebaseAnalytics
     {
-        public static bool CollectionEnabled;
-
         public static void SetAnalyticsCollectionEnabled(bool enabled)
         {
-            CollectionEnabled = enabled;
         }
 
         public static void LogEvent(string name)

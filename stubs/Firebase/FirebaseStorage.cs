@@ -26,7 +26,7 @@ namespace Firebase.Storage
         }
 
         /// <summary>The file that holds the bytes of a URL (the URL escaped into one safe file name).</summary>
-        public static string FileForUrl(string url)
+        internal static string FileForUrl(string url)
         {
             return Path.Combine(StorageFolder, Uri.EscapeDataString(url));
         }

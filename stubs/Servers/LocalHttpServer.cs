@@ -21,7 +21,7 @@ public class LocalHttpServer
         return BaseUrl;
     }
 
-    public string BaseUrl
+    private string BaseUrl
     {
         get { return "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/"; }
     }

@@ -19,7 +19,7 @@ public class LocalNtpServer
         return Port;
     }
 
-    public int Port
+    private int Port
     {
         get { return ((IPEndPoint)udp.Client.LocalEndPoint).Port; }
     }

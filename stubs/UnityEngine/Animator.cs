@@ -19,7 +19,6 @@ namespace UnityEngine
         public bool IsName(string name) { return name == stateName || name == "Base Layer." + stateName; }
         public float length { get { return stateLength; } }
         public float normalizedTime { get { return stateLength > 0 ? time / stateLength : 0f; } }
-        public int shortNameHash { get { return Animator.StringToHash(stateName ?? ""); } }
     }
 
     /// <summary>A state the scene gives an animator (no clips: a length, the state after it, behaviours and events).</summary>
@@ -37,12 +36,6 @@ namespace UnityEngine
             events.Add(new AnimationEvent { time = time, functionName = method, arg = arg });
             return this;
         }
-
-        public AnimatorState AddBehaviour(StateMachineBehaviour b)
-        {
-            behaviours.Add(b);
-            return this;
-        }
     }
 
     public class AnimationEvent
@@ -52,20 +45,16 @@ namespace UnityEngine
         public object arg;
     }
 
-    public class RuntimeAnimatorController : Object { }
-
     public class Animator : Behaviour
     {
         public List<AnimatorState> states = new List<AnimatorState>();
         public float speed = 1f;
-        public RuntimeAnimatorController runtimeAnimatorController;
         [NonSerialized] AnimatorState current;
         [NonSerialized] float stateTime;
         [NonSerialized] bool initialized;
         [NonSerialized] readonly HashSet<string> triggers = new HashSet<string>();
         readonly Dictionary<string, float> floats = new Dictionary<string, float>();
         readonly Dictionary<string, int> ints = new Dictionary<string, int>();
-        readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
 
         /// <summary>Scene setup: the first added state is the entry state.</summary>
         public AnimatorState AddState(string name, float length = 0f, string next = null)
@@ -80,18 +69,9 @@ namespace UnityEngine
         /// <summary>Name of the state playing now (for tests), null before the object is active.</summary>
         public string currentStateName { get { return current == null ? null : current.name; } }
 
-        /// <summary>Triggers set and not consumed by a state of that name (for tests).</summary>
-        public bool IsTriggerSet(string name) { return triggers.Contains(name); }
-
         public void SetTrigger(string name) { triggers.Add(name); }
-        public void ResetTrigger(string name) { triggers.Remove(name); }
         public void SetFloat(string name, float value) { floats[name] = value; }
-        public float GetFloat(string name) { return floats.TryGetValue(name, out var v) ? v : 0f; }
         public void SetInteger(string name, int value) { ints[name] = value; }
-        public int GetInteger(string name) { return ints.TryGetValue(name, out var v) ? v : 0; }
-        public void SetBool(string name, bool value) { bools[name] = value; }
-        public bool GetBool(string name) { return bools.TryGetValue(name, out var v) && v; }
-        public static int StringToHash(string name) { return name.GetHashCode(); }
 
         public void Play(string stateName, int layer = -1, float normalizedTime = 0f)
         {

@@ -4,9 +4,7 @@ using System.IO;
 
 namespace UnityEngine
 {
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
+    public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
 
     public enum SystemLanguage
     {
@@ -36,11 +34,6 @@ namespace UnityEngine
         /// <summary>GAME_LANGUAGE (a SystemLanguage name) if set, else English.</summary>
         public static SystemLanguage systemLanguage { get; set; } =
             Enum.TryParse(Environment.GetEnvironmentVariable("GAME_LANGUAGE"), out SystemLanguage lang) ? lang : SystemLanguage.English;
-        public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
-        public static string version { get; set; } = "1.0";
-        public static bool isEditor { get { return false; } }
-        public static bool isMobilePlatform { get { return true; } }
-        public static int targetFrameRate { get; set; } = 30;
 
         public static void OpenURL(string url) { Engine.Log("OpenURL " + url); }
         public static void Quit() { Engine.Log("Application.Quit"); }
@@ -51,8 +44,5 @@ namespace UnityEngine
         public static int width = 1080;
         public static int height = 1920;
         public static float dpi = 400f;
-        public static int sleepTimeout;
     }
-
-    public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
 }

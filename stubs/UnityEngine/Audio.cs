@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum AudioRolloffMode { Logarithmic, Linear, Custom }
+    public enum AudioRolloffMode { Linear }
 
     public class AudioClip : Object
     {
@@ -25,10 +25,7 @@ namespace UnityEngine
 
         public AudioClip clip;
         public float volume = 1f;
-        public float pitch = 1f;
         public bool loop;
-        public bool mute;
-        public bool playOnAwake = true;
         public float spatialBlend;
         public float minDistance = 1f;
         public float maxDistance = 500f;
@@ -48,8 +45,6 @@ namespace UnityEngine
         }
 
         public void Stop() { playing = false; }
-        public void Pause() { playing = false; }
-        public void UnPause() { if (clip != null) playing = true; }
 
         public void PlayOneShot(AudioClip c) { PlayOneShot(c, 1f); }
 

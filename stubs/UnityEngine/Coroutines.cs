@@ -1,4 +1,4 @@
-// Stand-in for coroutines: Coroutine, WaitForSeconds, WaitUntil/WaitWhile, CustomYieldInstruction; resumed after Update.
+// Stand-in for coroutines: Coroutine, WaitForSeconds, WaitUntil, CustomYieldInstruction; resumed after Update.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -12,10 +12,6 @@ namespace UnityEngine
         internal float seconds;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
-
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
-
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
 
     /// <summary>The coroutine waits while keepWaiting is true, checked from the next frame on.</summary>
     public abstract class CustomYieldInstruction : IEnumerator
@@ -31,13 +27,6 @@ namespace UnityEngine
         readonly Func<bool> predicate;
         public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
         public override bool keepWaiting { get { return !predicate(); } }
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting { get { return predicate(); } }
     }
 
     public sealed class Coroutine : YieldInstruction

@@ -78,13 +78,6 @@ namespace UnityEngine
                 if (!mb.destroyed && mb.awoken && mb.gameObject.activeInHierarchy) Lifecycle.Send(mb, message, args);
         }
 
-        /// <summary>Takes a built hierarchy out of the scene: a template for Instantiate (like a prefab asset).</summary>
-        public static GameObject MakePrefab(GameObject go)
-        {
-            go.MakeAsset();
-            return go;
-        }
-
         internal static void LogException(string where, Exception e)
         {
             if (e is TargetInvocationException && e.InnerException != null) e = e.InnerException;
@@ -299,8 +292,6 @@ namespace UnityEngine
         public static void LogError(object message) { Engine.Log("Error: " + Str(message)); }
         public static void LogError(object message, Object context) { Engine.Log("Error: " + Str(message)); }
         public static void LogFormat(string format, params object[] args) { Engine.Log(string.Format(format, args)); }
-        public static void LogWarningFormat(string format, params object[] args) { Engine.Log("Warning: " + string.Format(format, args)); }
-        public static void LogErrorFormat(string format, params object[] args) { Engine.Log("Error: " + string.Format(format, args)); }
         public static void LogException(Exception exception) { Engine.Log("Exception: " + exception); }
         static string Str(object o) { return o == null ? "Null" : o.ToString(); }
     }

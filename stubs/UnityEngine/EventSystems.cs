@@ -5,24 +5,19 @@ namespace UnityEngine.EventSystems
     public class UIBehaviour : MonoBehaviour
     {
         protected virtual void Start() { }
-        public virtual bool IsActive() { return isActiveAndEnabled; }
     }
 
     public class EventSystem : UIBehaviour
     {
         public int pixelDragThreshold = 10;
-        public GameObject currentSelectedGameObject;
 
         public static EventSystem current { get { return Object.FindObjectOfType<EventSystem>(); } }
-
-        public void SetSelectedGameObject(GameObject selected) { currentSelectedGameObject = selected; }
     }
 
     public class BaseEventData
     {
         public BaseEventData(EventSystem eventSystem) { currentInputModule = null; }
         public object currentInputModule;
-        public GameObject selectedObject;
         public bool used;
         public void Use() { used = true; }
     }
@@ -36,12 +31,8 @@ namespace UnityEngine.EventSystems
         public Vector2 position { get; set; }
         public Vector2 delta { get; set; }
         public Vector2 pressPosition { get; set; }
-        public int pointerId { get; set; }
         public bool dragging { get; set; }
         public InputButton button { get; set; }
-        public int clickCount { get; set; }
-        public GameObject pointerPress { get; set; }
-        public GameObject pointerDrag { get; set; }
     }
 
     public interface IEventSystemHandler { }

@@ -120,17 +120,6 @@ namespace UnityEngine
 
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return InChildren<T>(tr, includeInactive).ToArray(); }
 
-        public T GetComponentInParent<T>()
-        {
-            for (var t = tr; t != null; t = t.par)
-                if (t.gameObject.activeInHierarchy)
-                {
-                    var c = t.gameObject.GetComponent<T>();
-                    if (c != null) return c;
-                }
-            return default(T);
-        }
-
         static IEnumerable<T> InChildren<T>(Transform t, bool includeInactive)
         {
             if (!includeInactive && !t.gameObject.activeInHierarchy) yield break;
@@ -139,31 +128,12 @@ namespace UnityEngine
                 foreach (var x in InChildren<T>(k, includeInactive)) yield return x;
         }
 
-        public void SendMessage(string methodName, object value = null)
-        {
-            foreach (var c in comps.ToArray()) if (c is MonoBehaviour) Lifecycle.Send(c, methodName, value);
-        }
-
         // ---- find ----
         public static GameObject Find(string name)
         {
             foreach (var go in World.objects)
                 if (!go.destroyed && go.activeInHierarchy && go.name == name) return go;
             return null;
-        }
-
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            foreach (var go in World.objects)
-                if (!go.destroyed && go.activeInHierarchy && go.tagName == tag) return go;
-            return null;
-        }
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            return World.objects.Where(go => !go.destroyed && go.activeInHierarchy && go.tagName == tag).ToArray();
         }
 
         // ---- engine side ----

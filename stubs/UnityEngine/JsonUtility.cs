@@ -26,11 +26,6 @@ namespace UnityEngine
             return JsonConvert.DeserializeObject(json, type, Settings(false));
         }
 
-        public static void FromJsonOverwrite(string json, object objectToOverwrite)
-        {
-            JsonConvert.PopulateObject(json, objectToOverwrite, Settings(false));
-        }
-
         /// <summary>assetRefs: UnityEngine.Object fields are names, loaded as blank placeholders (Resources assets).</summary>
         internal static JsonSerializerSettings Settings(bool assetRefs)
         {

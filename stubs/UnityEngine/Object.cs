@@ -16,8 +16,6 @@ namespace UnityEngine
 
         public virtual string name { get { return m_Name; } set { m_Name = value; } }
 
-        public int GetInstanceID() { return id; }
-
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
         internal static bool Alive(Object o) { return (object)o != null && !o.destroyed; }
@@ -62,8 +60,6 @@ namespace UnityEngine
             }
             else obj.destroyed = true;
         }
-
-        public static void DontDestroyOnLoad(Object target) { }
 
         // ---- find ----
         public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
@@ -248,6 +244,4 @@ namespace UnityEngine
             return so;
         }
     }
-
-    public enum HideFlags { None = 0, HideAndDontSave = 61 }
 }

@@ -20,7 +20,6 @@ namespace UnityEngine
         {
             internal ParticleSystem ps;
             public bool enabled { get { return ps.emissionEnabled; } set { ps.emissionEnabled = value; } }
-            public float rateOverTimeMultiplier { get { return ps.rateOverTime; } set { ps.rateOverTime = value; } }
         }
 
         public struct MainModule
@@ -30,18 +29,14 @@ namespace UnityEngine
             public float duration { get { return ps.duration; } set { ps.duration = value; } }
             public bool loop { get { return ps.loop; } set { ps.loop = value; } }
             public float startSizeMultiplier { get { return ps.startSizeMultiplier; } set { ps.startSizeMultiplier = value; } }
-            public float startLifetimeMultiplier { get { return ps.startLifetime; } set { ps.startLifetime = value; } }
-            public float startSpeedMultiplier { get { return ps.startSpeed; } set { ps.startSpeed = value; } }
         }
 
         internal bool emissionEnabled = true;
-        internal float rateOverTime = 10f;
         internal int maxParticles = 1000;
         internal float duration = 5f;
         internal bool loop = true;
         internal float startSizeMultiplier = 1f;
         internal float startLifetime = 5f;
-        internal float startSpeed = 5f;
         [NonSerialized] List<Particle> particles = new List<Particle>();
         [NonSerialized] bool playing;
 
@@ -51,7 +46,6 @@ namespace UnityEngine
         public EmissionModule emission { get { return new EmissionModule { ps = this }; } }
         public MainModule main { get { return new MainModule { ps = this }; } }
         public bool isPlaying { get { return playing; } }
-        public int particleCount { get { return particles.Count; } }
 
         public void Play() { Play(true); }
         public void Play(bool withChildren) { playing = true; }

@@ -163,10 +163,6 @@ namespace UnityEngine
         public Vector3 angularVelocity;
         public float maxAngularVelocity = 7f;
         public float drag;
-        public float angularDrag;
-        public bool freezeRotation;
-        /// <summary>Zero means: from the box colliders (m*(a^2+b^2)/12 per axis), else 1.</summary>
-        public Vector3 inertiaTensor;
 
         [NonSerialized] Vector3 force, torque, impulse, angImpulse;
 
@@ -208,11 +204,10 @@ namespace UnityEngine
         }
 
         public void Sleep() { velocity = Vector3.zero; angularVelocity = Vector3.zero; }
-        public void WakeUp() { }
 
+        /// <summary>From the box colliders (m*(a^2+b^2)/12 per axis), else 1.</summary>
         Vector3 Inertia()
         {
-            if (inertiaTensor != Vector3.zero) return inertiaTensor;
             var box = gameObject.GetComponent<BoxCollider>() ?? gameObject.GetComponentInChildren<BoxCollider>();
             if (box == null) return Vector3.one;
             var s = Vector3.Scale(box.size, box.transform.lossyScale);
@@ -241,8 +236,6 @@ namespace UnityEngine
             angularVelocity += new Vector3(torque.x / I.x, torque.y / I.y, torque.z / I.z) * h;
             if (useGravity) velocity += Physics.gravity * h;
             if (drag > 0f) velocity *= Mathf.Clamp01(1f - drag * h);
-            if (angularDrag > 0f) angularVelocity *= Mathf.Clamp01(1f - angularDrag * h);
-            if (freezeRotation) angularVelocity = Vector3.zero;
             if (angularVelocity.magnitude > maxAngularVelocity) angularVelocity = angularVelocity.normalized * maxAngularVelocity;
             transform.position += velocity * h;
             float w = angularVelocity.magnitude;
@@ -319,7 +312,6 @@ namespace UnityEngine
         public Vector3 relativeVelocity;
         public GameObject gameObject { get { return collider == null ? null : collider.gameObject; } }
         public Transform transform { get { return collider == null ? null : collider.transform; } }
-        public Rigidbody rigidbody { get { return collider == null ? null : collider.attachedRigidbody; } }
     }
 
     public struct ContactPoint
@@ -336,13 +328,7 @@ namespace UnityEngine
         public Vector3 connectedAnchor;
         public Vector3 anchor;
         public Vector3 axis = Vector3.right;
-        public bool autoConfigureConnectedAnchor = true;
-        public float breakForce = float.PositiveInfinity;
     }
 
-    public class HingeJoint : Joint
-    {
-        public bool useSpring;
-        public bool useLimits;
-    }
+    public class HingeJoint : Joint { }
 }

@@ -3,7 +3,7 @@ using System;
 
 namespace UnityEngine
 {
-    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
+    public enum FontStyle { Normal }
 
     public class Texture : Object
     {
@@ -34,16 +34,12 @@ namespace UnityEngine
     {
         public bool enabled = true;
         public Material sharedMaterial;
-        public Material[] sharedMaterials = new Material[0];
-        public int sortingOrder;
 
         public Material material
         {
             get { if (sharedMaterial == null) sharedMaterial = new Material(); return sharedMaterial; }
             set { sharedMaterial = value; }
         }
-
-        public Material[] materials { get { return sharedMaterials; } set { sharedMaterials = value; } }
 
         /// <summary>World box of the object's transform (unit size scaled).</summary>
         public Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
@@ -56,7 +52,6 @@ namespace UnityEngine
         public Sprite sprite;
         public Color color = Color.white;
         public bool flipX;
-        public bool flipY;
     }
 
     public class TextMesh : Component
@@ -66,12 +61,11 @@ namespace UnityEngine
         public int fontSize;
     }
 
-    public enum LightType { Spot, Directional, Point }
+    public enum LightType { Point }
 
     public class Light : Behaviour
     {
         public Color color = Color.white;
-        public float intensity = 1f;
         public float range = 10f;
         public LightType type = LightType.Point;
     }
@@ -81,9 +75,7 @@ namespace UnityEngine
         public bool orthographic = true;
         public float orthographicSize = 5f;
         public float nearClipPlane = 0.3f;
-        public float farClipPlane = 1000f;
         public float fieldOfView = 60f;
-        public Color backgroundColor = Color.black;
         public float depth;
 
         /// <summary>The active camera tagged "MainCamera", else the first active Camera.</summary>
@@ -116,20 +108,11 @@ namespace UnityEngine
             var p = transform.position;
             return new Vector3(p.x + (position.x - Screen.width / 2f) * k, p.y + (position.y - Screen.height / 2f) * k, p.z + position.z);
         }
-
-        public Vector3 WorldToScreenPoint(Vector3 position)
-        {
-            float k = 2f * orthographicSize / Screen.height;
-            var p = transform.position;
-            return new Vector3((position.x - p.x) / k + Screen.width / 2f, (position.y - p.y) / k + Screen.height / 2f, position.z - p.z);
-        }
     }
 
     public static class RenderSettings
     {
         public static Color ambientLight = new Color(0.2f, 0.2f, 0.2f, 1f);
-        public static Color fogColor = Color.grey;
-        public static bool fog;
     }
 
     public static class QualitySettings
@@ -140,8 +123,6 @@ namespace UnityEngine
     public class LightmapData
     {
         public Texture2D lightmapLight;
-        public Texture2D lightmapDir;
-        public Texture2D lightmapColor { get { return lightmapLight; } set { lightmapLight = value; } }
     }
 
     public static class LightmapSettings

@@ -94,7 +94,5 @@ namespace UnityEngine
             o.name = name;
             return o;
         }
-
-        public static void UnloadUnusedAssets() { }
     }
 }

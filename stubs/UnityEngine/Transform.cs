@@ -23,7 +23,6 @@ namespace UnityEngine
         public Vector3 localPosition { get { return lp; } set { lp = value; } }
         public Quaternion localRotation { get { return lr; } set { lr = value.Normalized(); } }
         public Vector3 localScale { get { return ls; } set { ls = value; } }
-        public Vector3 localEulerAngles { get { return lr.eulerAngles; } set { lr = Quaternion.Euler(value); } }
 
         public Vector3 position
         {
@@ -58,14 +57,6 @@ namespace UnityEngine
 
         static float Div(float a, float b) { return b == 0f ? 0f : a / b; }
 
-        public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-        public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
-
-        public void Translate(Vector3 translation, Space relativeTo = Space.Self)
-        {
-            position += relativeTo == Space.Self ? TransformDirection(translation) : translation;
-        }
-
         public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self)
         {
             if (relativeTo == Space.Self) localRotation = lr * Quaternion.AngleAxis(angle, axis);
@@ -89,10 +80,6 @@ namespace UnityEngine
             if (index < 0 || index >= kids.Count) throw new UnityException("Transform child out of bounds");
             return kids[index];
         }
-        public int GetSiblingIndex() { return par == null ? 0 : par.kids.IndexOf(this); }
-        public void SetSiblingIndex(int index) { if (par == null) return; par.kids.Remove(this); par.kids.Insert(Math.Max(0, Math.Min(index, par.kids.Count)), this); }
-        public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-        public void SetAsFirstSibling() { SetSiblingIndex(0); }
 
         public bool IsChildOf(Transform p)
         {

@@ -39,7 +39,6 @@ namespace UnityEngine
             finally { done = true; }
         }
 
-        public bool isDone { get { return done; } }
         public string error { get { return done ? err : null; } }
         public string text { get { return done ? System.Text.Encoding.UTF8.GetString(data) : ""; } }
         public byte[] bytes { get { return done ? data : new byte[0]; } }
