@@ -118,15 +118,8 @@ public static class GameHost
         try { m.Invoke(obj, args); }
         catch (TargetInvocationException e)
         {
-            Print("Exception in " + obj.GetType().Name + "." + method + ": " + e.InnerException.Message);
-            Print(FirstStackLine(e.InnerException));
+            Engine.LogException(obj.GetType().Name + "." + method, e);
         }
-    }
-
-    static string FirstStackLine(Exception e)
-    {
-        string s = e.StackTrace ?? "";
-        return s.Split('\n')[0].Trim();
     }
 
     static object Parse(string s, Type t)

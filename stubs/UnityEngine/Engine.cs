@@ -78,7 +78,8 @@ namespace UnityEngine
                 if (!mb.destroyed && mb.awoken && mb.gameObject.activeInHierarchy) Lifecycle.Send(mb, message, args);
         }
 
-        internal static void LogException(string where, Exception e)
+        /// <summary>Logs an exception as a callback's would be (also used by the host's calls).</summary>
+        public static void LogException(string where, Exception e)
         {
             if (e is TargetInvocationException && e.InnerException != null) e = e.InnerException;
             Log("Exception in " + where + ": " + e.GetType().Name + ": " + e.Message);
