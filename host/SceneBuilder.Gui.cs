@@ -15,11 +15,11 @@ public static partial class SceneBuilder
     static void BuildServices()
     {
         GameObject analytics = Go("Analytics");
-        Add(analytics, "AnalyticsManager");
-        Add(analytics, "FirebaseAnalyticsControl");
-        Add(analytics, "AchivmentsControl");
+        analytics.AddComponent<AnalyticsManager>();
+        analytics.AddComponent<FirebaseAnalyticsControl>();
+        analytics.AddComponent<AchivmentsControl>();
         GameObject loc = Go("Localization");
-        if (typeof(Component).IsAssignableFrom(GameType("LocalizationManager") ?? typeof(object))) Add(loc, "LocalizationManager");
+        loc.AddComponent<LocalizationManager>();
         shopGo = Go("ShopManager");
         shopGo.AddComponent<ShopManager>();
         achivGo = Go("AchivmentsManager");
@@ -40,13 +40,10 @@ public static partial class SceneBuilder
         Set(gameManager, "veryBadSmiles", new[] { Sprite("smileVeryBad0") });
 
         GameObject services = Go("Services");
-        foreach (string t in new[] { "AdsManager", "NativeShare", "SocialHelper", "ScreenShooter", "RecordShootCameraControl",
+        foreach (string t in new[] { "AdsManager", "NativeShare", "ScreenShooter", "RecordShootCameraControl",
                                      "ParseMain", "Promo", "GachaControl", "PushNotificationManager", "TextNotificationManager",
                                      "WeaponPreview3D", "FirebaseStorageControl", "FirebaseRealtimeDatabaseControl" })
-        {
-            System.Type type = GameType(t);
-            if (type != null && typeof(Component).IsAssignableFrom(type)) Add(Go(t, services.transform), t);
-        }
+            Add(Go(t, services.transform), t);
         GameObject iap = Go("IAPManager");
         iap.AddComponent<IAPManager>();
         GameObject golden = Go("GoldenShopControl");
@@ -260,8 +257,7 @@ public static partial class SceneBuilder
         // The swipe area: off until play starts (GameManager.SetClickDetector).
         clickDetectorGo = Go("ClickDetector", c, false);
         ClickDetector cd = clickDetectorGo.AddComponent<ClickDetector>();
-        Component drag = Add(clickDetectorGo, "DragHelper");
-        if (drag != null) Set(cd, "dragHelper", drag);
+        Set(cd, "dragHelper", clickDetectorGo.AddComponent<DragHelper>());
         Set(gameManager, "clickDetector", clickDetectorGo);
     }
 
@@ -269,47 +265,37 @@ public static partial class SceneBuilder
     static void BuildExtras()
     {
         Component preview = (Component)GameHost.FindSceneObject("WeaponPreview3D");
-        if (preview != null)
-        {
-            GameObject view = Go("Preview", weaponsPanel, false);
-            Transform ws = Go("PreviewWeapons", view).transform;
-            foreach (string n in WeaponNames()) Go(n, ws, false);
-            Set(preview, "preview", view);
-            Set(preview, "weapons", ws);
-            Set(preview, "closedMark", Go("ClosedMark", view, false));
-            Set(preview, "selectedMark", Go("SelectedMark", view, false));
-        }
+        GameObject view = Go("Preview", weaponsPanel, false);
+        Transform ws = Go("PreviewWeapons", view).transform;
+        foreach (string name in WeaponNames()) Go(name, ws, false);
+        Set(preview, "preview", view);
+        Set(preview, "weapons", ws);
+        Set(preview, "closedMark", Go("ClosedMark", view, false));
+        Set(preview, "selectedMark", Go("SelectedMark", view, false));
+
         Component gacha = (Component)GameHost.FindSceneObject("GachaControl");
-        if (gacha != null)
-        {
-            Set(gacha, "counterText", Label("GachaCounter", menuPanel));
-            Set(gacha, "readyMark", Go("GachaReady", menuPanel, false));
-        }
+        Set(gacha, "counterText", Label("GachaCounter", menuPanel));
+        Set(gacha, "readyMark", Go("GachaReady", menuPanel, false));
+
         Component notes = (Component)GameHost.FindSceneObject("TextNotificationManager");
-        if (notes != null)
-        {
-            GameObject n = Go("Notification", canvas.transform, false);
-            Anim(n, "idle", "enter", "exit");
-            Set(notes, "notification", n);
-            Set(notes, "notificationText", Label("NotificationText", n.transform));
-            Set(notes, "notificationIcon", Go("NotificationIcon", n));
-        }
-        System.Type droneType = GameType("DroneControl");
-        if (droneType != null)
-        {
-            GameObject holder = Go("DroneControl");
-            Component dc = holder.AddComponent(droneType);
-            GameObject drone = Go("Drone", holder, false, "Drone");
-            drone.AddComponent<Rigidbody>().isKinematic = true;
-            Box(drone, Vector3.zero, new Vector3(6, 2, 4));
-            Set(drone.AddComponent<OnCollisionReciever>(), "reciever", dc);
-            GameObject chest = Go("DroneChest", drone, true, "DroneChest");
-            chest.transform.localPosition = new Vector3(0, -2, 0);
-            Box(chest, Vector3.zero, new Vector3(2, 2, 2));
-            Set(dc, "drone", drone);
-            Set(dc, "chest", chest);
-            Set(gameManager, "droneControl", dc);
-        }
+        GameObject n = Go("Notification", canvas.transform, false);
+        Anim(n, "idle", "enter", "exit");
+        Set(notes, "notification", n);
+        Set(notes, "notificationText", Label("NotificationText", n.transform));
+        Set(notes, "notificationIcon", Go("NotificationIcon", n));
+
+        GameObject holder = Go("DroneControl");
+        DroneControl dc = holder.AddComponent<DroneControl>();
+        GameObject drone = Go("Drone", holder, false, "Drone");
+        drone.AddComponent<Rigidbody>().isKinematic = true;
+        Box(drone, Vector3.zero, new Vector3(6, 2, 4));
+        Set(drone.AddComponent<OnCollisionReciever>(), "reciever", dc);
+        GameObject chest = Go("DroneChest", drone, true, "DroneChest");
+        chest.transform.localPosition = new Vector3(0, -2, 0);
+        Box(chest, Vector3.zero, new Vector3(2, 2, 2));
+        Set(dc, "drone", drone);
+        Set(dc, "chest", chest);
+        Set(gameManager, "droneControl", dc);
     }
 
     /// <summary>Combo bars (Meditation), the endless prize and the target chest counters.</summary>
@@ -318,17 +304,15 @@ public static partial class SceneBuilder
         GameObject zen = Go("ZenCombo", gamePlayPanel, false);
         Set(gui, "zenCombo", zen);
         Anim(zen, "idle", "shoot", "goldenRush");
-        Component zc = Add(zen, "ZenComboCounterBarControl");
+        UI.ZenComboCounterBarControl zc = zen.AddComponent<UI.ZenComboCounterBarControl>();
         Transform zbars = Go("Bars", zen).transform;
         for (int i = 0; i < 8; i++) Ui("Bar" + i, zbars);
-        if (zc != null) { Set(zc, "barsParent", zbars); Set(gameManager, "zenComboCounterBarControl", zc); }
+        Set(zc, "barsParent", zbars);
+        Set(gameManager, "zenComboCounterBarControl", zc);
         GameObject rush = Go("GoldenRush", gamePlayPanel);
-        Component gr = Add(rush, "GoldenRushControl");
-        if (gr != null)
-        {
-            Set(gr, "banner", Label("GoldenRushBanner", rush.transform, "Golden rush!", false).gameObject);
-            Set(gameManager, "goldenRushControl", gr);
-        }
+        UI.GoldenRushControl gr = rush.AddComponent<UI.GoldenRushControl>();
+        Set(gr, "banner", Label("GoldenRushBanner", rush.transform, "Golden rush!", false).gameObject);
+        Set(gameManager, "goldenRushControl", gr);
 
         GameObject endless = Go("EndlessPrize", gamePlayPanel, false);
         Set(gui, "endlessPrize", endless);

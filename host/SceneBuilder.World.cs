@@ -154,8 +154,8 @@ public static partial class SceneBuilder
         Set(gen, "treesColor2", new Color(0.5f, 0.55f, 0.6f));
         Set(gen, "treesColor3", new Color(0.4f, 0.45f, 0.6f));
         Set(gen, "treesColor4", new Color(0.3f, 0.3f, 0.5f));
-        Add(treesBg, "TreesBgControl");
-        Add(Go("TreesAmbient", world), "TreesBgAmbientLight");
+        treesBg.AddComponent<TreesBgControl>();
+        Go("TreesAmbient", world).AddComponent<TreesBgAmbientLight>();
 
         // Target: child 0 is the spawn platform, child 1 the target board.
         Transform target = Go("Target", world, false).transform;
@@ -237,7 +237,7 @@ public static partial class SceneBuilder
             Box(Go("Blade", w), new Vector3(0, 2.5f, 0), new Vector3(1, 5, 1));
             Box(Go("Handle", w, true, "Handle"), new Vector3(0, 8, 0), new Vector3(1.2f, 6, 1.2f));
             Box(Go("HeightTrigger", w, true, "HeightTrigger"), Vector3.zero, new Vector3(2, 2, 2), true);
-            Add(Go("Trail", w), "WeaponTrail");
+            Go("Trail", w).AddComponent<WeaponTrail>();
             Go("Model", w).AddComponent<MeshRenderer>();
             Go("GoldenRushParticles", w, false).AddComponent<ParticleSystem>();
             KnifeControl kc = w.AddComponent<KnifeControl>();

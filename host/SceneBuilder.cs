@@ -20,9 +20,8 @@ public static partial class SceneBuilder
     {
         roots.Clear();
         Physics.gravity = new Vector3(0, -120f, 0);
-        SetStatic("KnifesJsonParametrs", "RemoteUrl",
-            Environment.GetEnvironmentVariable("KNIFE_PARAMS_URL") ?? "http://127.0.0.1:8790/Knifes/KnifesParametrs.txt");
-        SetStatic("RemoteDate", "NtpHost", "127.0.0.1");
+        KnifesJsonParametrs.RemoteUrl = Environment.GetEnvironmentVariable("KNIFE_PARAMS_URL") ?? "http://127.0.0.1:8790/Knifes/KnifesParametrs.txt";
+        RemoteDate.NtpHost = "127.0.0.1";
 
         // Awake runs in creation order: GameManager.Awake loads the shop and the achievements
         // through ShopManager/AchivmentsManager, whose own Awake must have found GameManager.
@@ -98,12 +97,10 @@ public static partial class SceneBuilder
         return Go(name, parent, active).AddComponent<Image>();
     }
 
-    /// <summary>Adds a game component by type name (some classes are written by other parts).</summary>
+    /// <summary>Adds a game component by its type name.</summary>
     static Component Add(GameObject go, string typeName)
     {
-        Type t = GameType(typeName);
-        if (t == null || !typeof(Component).IsAssignableFrom(t)) { Engine.Log("SceneBuilder: no component type " + typeName); return null; }
-        return go.AddComponent(t);
+        return go.AddComponent(GameType(typeName));
     }
 
     static Type GameType(string name)
@@ -150,13 +147,6 @@ public static partial class SceneBuilder
         }
         if (want == typeof(float)) return System.Convert.ToSingle(v);
         return v;
-    }
-
-    static void SetStatic(string type, string field, object value)
-    {
-        Type t = GameType(type);
-        FieldInfo f = t == null ? null : t.GetField(field, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static);
-        if (f != null) f.SetValue(null, value);
     }
 
     static AnimationCurve Linear(float seconds = 1f)
