@@ -14,25 +14,15 @@ using Xunit;
 /// <summary>Jobs 13-16: cloud save, promo codes, sharing and scores, knife parameters, network time.</summary>
 public class CloudTests
 {
-    static T Priv<T>(object o, string name)
-    {
-        for (Type t = o.GetType(); t != null; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance);
-            if (f != null) return (T)f.GetValue(o);
-        }
-        throw new MissingFieldException(name);
-    }
-
     static bool Shown(string guiField)
     {
-        object o = Priv<object>(TestGame.Find<GuiManager>(), guiField);
+        object o = TestGame.Field<object>(TestGame.Find<GuiManager>(), guiField);
         return (o as GameObject ?? ((Component)o).gameObject).activeSelf;
     }
 
     static string Text(string guiField)
     {
-        return Priv<Text>(TestGame.Find<GuiManager>(), guiField).text;
+        return TestGame.Field<Text>(TestGame.Find<GuiManager>(), guiField).text;
     }
 
     /// <summary>A player past the tutorials with records in every mode, relaunched and on the menu.</summary>
@@ -167,8 +157,8 @@ public class CloudTests
         var gm = TestGame.Find<GameManager>();
         WriteDatabase("{\"Promo\":{\"ABCDEFGHIJ\":100}}");
         TestGame.Run("call GuiManager.ButtonPromoCodePopUp", "call InputField.set_text ABC", "call GuiManager.ButtonPromoCodeApply", "wait 0.5");
-        Assert.False(Priv<Text>(TestGame.Find<GuiManager>(), "promoResultText").enabled);
-        Assert.True(Priv<InputField>(TestGame.Find<GuiManager>(), "promoCodeInputField").interactable);
+        Assert.False(TestGame.Field<Text>(TestGame.Find<GuiManager>(), "promoResultText").enabled);
+        Assert.True(TestGame.Field<InputField>(TestGame.Find<GuiManager>(), "promoCodeInputField").interactable);
 
         TestGame.Run("call InputField.set_text ABCDEFGHIJ", "call GuiManager.ButtonPromoCodeApply", "wait 0.5");
         Assert.Equal("Promo code accepted!", Text("promoResultText"));
@@ -180,7 +170,7 @@ public class CloudTests
             TestGame.Run("call GuiManager.ButtonPromoCodeExit", "wait 1", "call GuiManager.ButtonPromoCodePopUp",
                          "call InputField.set_text " + code, "call GuiManager.ButtonPromoCodeApply", "wait 0.5");
             Assert.Equal(answer, Text("promoResultText"));
-            Assert.False(Priv<GameObject>(TestGame.Find<GuiManager>(), "promoLoading").activeSelf);
+            Assert.False(TestGame.Field<GameObject>(TestGame.Find<GuiManager>(), "promoLoading").activeSelf);
         }
         Assert.Equal(300, gm.Coins);
     }
@@ -236,19 +226,19 @@ public class CloudTests
     {
         var k = TestGame.Find<KnifesJsonParametrs>();
         TestGame.Run("call GuiManager.ButtonPlay", "call GuiManager.ButtonHome");
-        Assert.NotNull(Priv<Coroutine>(k, "load"));
+        Assert.NotNull(TestGame.Field<Coroutine>(k, "load"));
         WaitForDownload(k);
     }
 
     /// <summary>Frames until the remote download has finished (its coroutine handle is cleared).</summary>
     static void WaitForDownload(KnifesJsonParametrs k)
     {
-        for (int i = 0; i < 200 && Priv<Coroutine>(k, "load") != null; i++)
+        for (int i = 0; i < 200 && TestGame.Field<Coroutine>(k, "load") != null; i++)
         {
             TestGame.Run("wait 0.05");
             Thread.Sleep(10);
         }
-        Assert.Null(Priv<Coroutine>(k, "load"));
+        Assert.Null(TestGame.Field<Coroutine>(k, "load"));
     }
 
     [Fact]

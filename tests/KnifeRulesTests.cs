@@ -7,8 +7,6 @@ public class KnifeRulesTests
 {
     const BindingFlags Any = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
 
-    static object Get(object o, string name) { return o.GetType().GetField(name, Any).GetValue(o); }
-    static void Set(object o, string name, object v) { o.GetType().GetField(name, Any).SetValue(o, v); }
     static void Call(object o, string name) { o.GetType().GetMethod(name, Any, null, System.Type.EmptyTypes, null).Invoke(o, null); }
 
     [Fact]
@@ -17,7 +15,7 @@ public class KnifeRulesTests
         TestGame.Start();
         TestGame.Run("call GuiManager.ButtonSetDisclaimer false");
         var knife = TestGame.Find<KnifeControl>();
-        var platform = (Collider)Get(knife, "prevThrustCollider");
+        var platform = (Collider)TestGame.Field<object>(knife, "prevThrustCollider");
         int thrusts = 0, overs = 0;
         EventManager.onKnifeThrusted += (p, n) => thrusts++;
         EventManager.onGameOver += (ref Collider c) => overs++;
@@ -26,8 +24,8 @@ public class KnifeRulesTests
         System.Func<float, string, string> hit = (angle, part) =>
         {
             int t = thrusts, o = overs;
-            Set(knife, "knifeForced", true);
-            Set(knife, "gameOver", false);
+            TestGame.SetField(knife, "knifeForced", true);
+            TestGame.SetField(knife, "gameOver", false);
             knife.GetComponent<Rigidbody>().isKinematic = false;
             knife.transform.rotation = Quaternion.Euler(0, 0, angle);
             var contact = new ContactPoint { point = knife.transform.position, thisCollider = knife.transform.Find(part).GetComponent<Collider>() };
@@ -45,10 +43,10 @@ public class KnifeRulesTests
         // A knife with a cabbage stalk also sticks inside the stalk's window.
         var stalk = new GameObject("CabbageStalk");
         stalk.transform.SetParent(knife.transform, false);
-        Set(knife, "cabbageStalkCollider", stalk.AddComponent<BoxCollider>());
-        Set(knife, "haveCabbageStalk", true);
-        Set(knife, "minCabbageStalkAngle", 150f);
-        Set(knife, "maxCabbageStalkAngle", 170f);
+        TestGame.SetField(knife, "cabbageStalkCollider", stalk.AddComponent<BoxCollider>());
+        TestGame.SetField(knife, "haveCabbageStalk", true);
+        TestGame.SetField(knife, "minCabbageStalkAngle", 150f);
+        TestGame.SetField(knife, "maxCabbageStalkAngle", 170f);
         Assert.Equal("stick", hit(160, "CabbageStalk"));
         Assert.Equal("stick", hit(10, "Blade"));
         Assert.Equal("fall", hit(175, "CabbageStalk"));
@@ -60,21 +58,21 @@ public class KnifeRulesTests
         TestGame.Start();
         var gm = TestGame.Find<GameManager>();
         var gen = TestGame.Find<Generator>();
-        var notify = (GameObject)Get(TestGame.Find<GuiManager>(), "newRecordNotify");
+        var notify = (GameObject)TestGame.Field<object>(TestGame.Find<GuiManager>(), "newRecordNotify");
         gm.playerData.meditationMaxThrust = 5;
 
         // Meditation compares the series taken at the swipe; the notice waits for the tutorials.
         gen.mode = GameMode.Meditation;
-        Set(gm, "actualCurrentNumberStat", 9);
-        Set(gm, "lastCurrentNumberStat", 5);
+        TestGame.SetField(gm, "actualCurrentNumberStat", 9);
+        TestGame.SetField(gm, "lastCurrentNumberStat", 5);
         Call(gm, "SaveStats");
         Assert.Equal(5, gm.playerData.meditationMaxThrust);
-        Set(gm, "lastCurrentNumberStat", 6);
+        TestGame.SetField(gm, "lastCurrentNumberStat", 6);
         Call(gm, "SaveStats");
         Assert.Equal(6, gm.playerData.meditationMaxThrust);
         Assert.False(notify.activeSelf);
         gm.playerData.newModsTutor = false;
-        Set(gm, "lastCurrentNumberStat", 7);
+        TestGame.SetField(gm, "lastCurrentNumberStat", 7);
         Call(gm, "SaveStats");
         Assert.True(notify.activeSelf);
 
@@ -86,7 +84,7 @@ public class KnifeRulesTests
         gm.playerData.targetMaxCombo = 9;
         Call(gm, "SaveStats");
         Assert.Equal(9, gm.playerData.targetMaxCombo);
-        Set(gm, "actualCurrentNumberStat", 10);
+        TestGame.SetField(gm, "actualCurrentNumberStat", 10);
         Call(gm, "SaveStats");
         Assert.Equal(10, gm.playerData.targetMaxCombo);
         Assert.Equal(7, gm.playerData.meditationMaxThrust);

@@ -75,8 +75,8 @@ public class LaunchTests
         gm.playerData.coins = 345;
         gm.playerData.meditationMaxThrust = 12;
         gm.playerData.weaponStates[3] = ItemState.Open;
-        string platform = Private<Transform>(gen, "lastEndlessThrustedPlatform").name;
-        string[] layout = Private<List<Transform>>(gen, "activePoolEndless").Select(t => t.name + t.position).ToArray();
+        string platform = TestGame.Field<Transform>(gen, "lastEndlessThrustedPlatform").name;
+        string[] layout = TestGame.Field<List<Transform>>(gen, "activePoolEndless").Select(t => t.name + t.position).ToArray();
         TestGame.Run("quit");
 
         TestGame.Relaunch(dir);
@@ -88,13 +88,8 @@ public class LaunchTests
         Assert.False(gm.playerData.swipeTutor);
         Assert.False(gm.playerData.collectComboTutor);
         Assert.Equal(GuiState.Menu, TestGame.Find<GuiManager>().GetCurrentGuiState());
-        Assert.Equal(platform, Private<Transform>(gen, "lastEndlessThrustedPlatform").name);
-        Assert.Equal(layout, Private<List<Transform>>(gen, "activePoolEndless").Select(t => t.name + t.position).ToArray());
-    }
-
-    internal static T Private<T>(object obj, string field)
-    {
-        return (T)obj.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(obj);
+        Assert.Equal(platform, TestGame.Field<Transform>(gen, "lastEndlessThrustedPlatform").name);
+        Assert.Equal(layout, TestGame.Field<List<Transform>>(gen, "activePoolEndless").Select(t => t.name + t.position).ToArray());
     }
 
     [Fact]

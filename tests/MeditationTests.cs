@@ -12,23 +12,6 @@ public class MeditationTests
     const string Weak = "swipe 540 312 540 800";     // lands about 80 degrees off: falls
     const string Aside = "swipe 540 312 700 500";    // Trees: low to the side, past the branch to the floor
 
-    static T Get<T>(object o, string name)
-    {
-        for (var t = o.GetType(); t != null; t = t.BaseType)
-        {
-            var f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-            if (f != null) return (T)f.GetValue(o);
-            var p = t.GetProperty(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-            if (p != null) return (T)p.GetValue(o);
-        }
-        throw new System.MissingMemberException(name);
-    }
-
-    static void Set(object o, string name, object v)
-    {
-        o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(o, v);
-    }
-
     /// <summary>First launch, OK on the disclaimer: Meditation play with the knife on the platform.</summary>
     static GameManager Play()
     {
@@ -37,7 +20,7 @@ public class MeditationTests
         return TestGame.Find<GameManager>();
     }
 
-    static string CurrentText() { return Get<Text>(TestGame.Find<GuiManager>(), "currentNumber").text; }
+    static string CurrentText() { return TestGame.Field<Text>(TestGame.Find<GuiManager>(), "currentNumber").text; }
 
     [Fact]
     public void ThrowThatSticksScoresAPointThatFliesToTheCounter()
@@ -78,7 +61,7 @@ public class MeditationTests
     {
         var gm = Play();
         gm.playerData.newModsTutor = false; // the record notice waits for the tutorials
-        var notify = Get<GameObject>(TestGame.Find<GuiManager>(), "newRecordNotify");
+        var notify = TestGame.Field<GameObject>(TestGame.Find<GuiManager>(), "newRecordNotify");
         TestGame.Run(Throw, "wait 2.7", ThrowBack, "wait 2.7");
         Assert.Equal(3, gm.CurrentNumberStat);
         int gameOvers = 0;
@@ -90,7 +73,7 @@ public class MeditationTests
         Assert.Equal(GameState.GameOver, gm.gameState);
         Assert.Equal(103, gm.Coins);
         Assert.Equal(3, gm.playerData.meditationMaxThrust);
-        Assert.Equal("3", Get<Text>(TestGame.Find<GuiManager>(), "bestNumber").text);
+        Assert.Equal("3", TestGame.Field<Text>(TestGame.Find<GuiManager>(), "bestNumber").text);
         Assert.True(notify.activeSelf);
 
         TestGame.Run("wait 1");
@@ -109,21 +92,21 @@ public class MeditationTests
     {
         var gm = Play();
         for (int i = 0; i < 8; i++) TestGame.Run(i % 2 == 0 ? Throw : ThrowBack, "wait 2.7");
-        Assert.True(Get<bool>(gm, "inZenCombo"));
-        Assert.Equal(2, Get<int>(gm, "comboRatio"));
-        Assert.Equal(Get<Material>(gm, "goldMaterial").name, TestGame.Find<KnifeControl>().GetComponent<Renderer>().material.name);
+        Assert.True(TestGame.Field<bool>(gm, "inZenCombo"));
+        Assert.Equal(2, TestGame.Field<int>(gm, "comboRatio"));
+        Assert.Equal(TestGame.Field<Material>(gm, "goldMaterial").name, TestGame.Find<KnifeControl>().GetComponent<Renderer>().material.name);
         var sound = TestGame.Find<SoundController>();
-        Assert.NotNull(Get<int?>(sound, "goldenRushThemeLink"));
-        Assert.Null(Get<int?>(sound, "mainThemeLink"));
+        Assert.NotNull(TestGame.Field<int?>(sound, "goldenRushThemeLink"));
+        Assert.Null(TestGame.Field<int?>(sound, "mainThemeLink"));
         int points = gm.CurrentNumberStat;
 
         TestGame.Run(Throw, "wait 2.7");
         Assert.Equal(points + 4, gm.CurrentNumberStat); // double points for the turn and the stick
-        Assert.InRange(Get<int>(gm, "ComboBars"), 3, 7);
+        Assert.InRange(TestGame.Field<int>(gm, "ComboBars"), 3, 7);
 
         TestGame.Run(Weak, "wait 0.8");
-        Assert.False(Get<bool>(gm, "inZenCombo"));
-        Assert.Null(Get<int?>(sound, "goldenRushThemeLink"));
+        Assert.False(TestGame.Field<bool>(gm, "inZenCombo"));
+        Assert.Null(TestGame.Field<int?>(sound, "goldenRushThemeLink"));
     }
 
     [Fact]
@@ -131,17 +114,17 @@ public class MeditationTests
     {
         var gm = Play();
         gm.playerData.buyNewKnifeTutor = false; // no faces during the buy-knife tutorial
-        Image face = Get<Image>(TestGame.Find<GuiManager>(), "smileImage");
+        Image face = TestGame.Field<Image>(TestGame.Find<GuiManager>(), "smileImage");
         TestGame.Run(Throw, "wait 2.7");
         for (int i = 0; i < 5; i++) TestGame.Run(Weak, "wait 1.5");
-        Assert.Contains(face.sprite, Get<Sprite[]>(gm, "badSmiles")); // the fifth fail in a row
+        Assert.Contains(face.sprite, TestGame.Field<Sprite[]>(gm, "badSmiles")); // the fifth fail in a row
 
         TestGame.Run(Throw, "wait 2.7");
-        Assert.Contains(face.sprite, Get<Sprite[]>(gm, "goodSmiles")); // a stick after five fails
+        Assert.Contains(face.sprite, TestGame.Field<Sprite[]>(gm, "goodSmiles")); // a stick after five fails
 
-        Set(gm, "smileGameOverCount", 9);
+        TestGame.SetField(gm, "smileGameOverCount", 9);
         TestGame.Run(Weak, "wait 1.5");
-        Assert.Contains(face.sprite, Get<Sprite[]>(gm, "veryBadSmiles")); // the tenth fail in a row
+        Assert.Contains(face.sprite, TestGame.Field<Sprite[]>(gm, "veryBadSmiles")); // the tenth fail in a row
     }
 
     [Fact]
@@ -154,19 +137,19 @@ public class MeditationTests
         TestGame.Run(Throw, "wait 2.7");
 
         // The app paused during play shows the pause pop-up.
-        var pause = Get<GameObject>(gui, "popUpPause");
+        var pause = TestGame.Field<GameObject>(gui, "popUpPause");
         TestGame.Run("pause", "resume");
         Assert.True(pause.activeSelf);
         TestGame.Run("call GuiManager.ButtonPauseOk", "wait 1");
 
         // A new version and a cloud save found during play wait for a clear menu.
         TestGame.Run("call GameManager.NeedNewVersion", "call GameManager.NeedCloudRestorePopUp");
-        Assert.False(Get<Transform>(gui, "popUpNewVersion").gameObject.activeSelf);
+        Assert.False(TestGame.Field<Transform>(gui, "popUpNewVersion").gameObject.activeSelf);
         TestGame.Run("key escape");
         Assert.Equal(GuiState.Menu, gui.GetCurrentGuiState());
         Assert.Equal(GameState.Menu, gm.gameState);
-        Assert.True(Get<Transform>(gui, "popUpNewVersion").gameObject.activeSelf);
-        Assert.True(Get<Transform>(gui, "popUpRestoreCloudSave").gameObject.activeSelf);
+        Assert.True(TestGame.Field<Transform>(gui, "popUpNewVersion").gameObject.activeSelf);
+        Assert.True(TestGame.Field<Transform>(gui, "popUpRestoreCloudSave").gameObject.activeSelf);
 
         // The mode cycle: Meditation, Endless, Trees, Target; each shows its own best.
         gm.playerData.endlessTotalObjects = 11;
@@ -178,7 +161,7 @@ public class MeditationTests
         {
             TestGame.Run("call GuiManager.ButtonSwitchMode " + next);
             modes.Add(gm.GetGeneratorMode());
-            bests.Add(Get<Text>(gui, "bestNumber").text);
+            bests.Add(TestGame.Field<Text>(gui, "bestNumber").text);
         }
         Assert.Equal(new[] { GameMode.Endless, GameMode.Trees, GameMode.Target, GameMode.Meditation, GameMode.Target }, modes);
         Assert.Equal(new[] { "11", "22", "33", gm.playerData.meditationMaxThrust.ToString(), "33" }, bests);
@@ -188,8 +171,8 @@ public class MeditationTests
         TestGame.Run("call GuiManager.ButtonSwitchMode false", "call GuiManager.ButtonPlay");
         Assert.Equal(GameState.GamePlay, gm.gameState);
         Assert.Equal(GameMode.Trees, gm.GetGeneratorMode());
-        Set(gm, "treesReviveAvailableHeight", 0);
-        var revive = Get<Transform>(gui, "popUpReviveToReward").gameObject;
+        TestGame.SetField(gm, "treesReviveAvailableHeight", 0);
+        var revive = TestGame.Field<Transform>(gui, "popUpReviveToReward").gameObject;
         TestGame.Run(Aside, "wait 7");
         Assert.True(revive.activeSelf);
         TestGame.Run("call GameManager.ButtonReviveNo", "wait 0.5");

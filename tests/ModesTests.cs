@@ -22,11 +22,6 @@ public class ModesTests
         TestGame.Run("call GuiManager.ButtonPlay", "wait 1", "swipe 540 312 540 1100", "wait 2");
     }
 
-    static T Field<T>(object o, string name)
-    {
-        return (T)o.GetType().GetField(name, Any).GetValue(o);
-    }
-
     static string Shown(string name)
     {
         foreach (Component c in SceneBuilder.AllComponents())
@@ -60,8 +55,8 @@ public class ModesTests
         gen = TestGame.Find<Generator>();
         Assert.Equal(1, gm.playerData.endlessTotalObjects);
         Assert.Equal(15f, gm.GetKnifePositionX(), 0);
-        Assert.Equal("EndlessPlatform2", Field<Transform>(gen, "lastEndlessThrustedPlatform").name);
-        Assert.Contains(Field<List<Transform>>(gen, "activePoolEndless"), t => t.name == "EndlessPlatform4" && t.position.x == 44f);
+        Assert.Equal("EndlessPlatform2", TestGame.Field<Transform>(gen, "lastEndlessThrustedPlatform").name);
+        Assert.Contains(TestGame.Field<List<Transform>>(gen, "activePoolEndless"), t => t.name == "EndlessPlatform4" && t.position.x == 44f);
     }
 
     [Fact]
@@ -71,8 +66,8 @@ public class ModesTests
         Play(1);
         var gm = TestGame.Find<GameManager>();
         var gen = TestGame.Find<Generator>();
-        Transform endless = Field<Transform>(gen, "endless");
-        List<Transform> active = Field<List<Transform>>(gen, "activePoolEndless");
+        Transform endless = TestGame.Field<Transform>(gen, "endless");
+        List<Transform> active = TestGame.Field<List<Transform>>(gen, "activePoolEndless");
         List<Transform> platforms = active.FindAll(t => t.parent == endless);
 
         // A hit two platforms ahead counts both, not the stuff, coins and obstacles between them.
@@ -86,16 +81,16 @@ public class ModesTests
         Assert.Equal(2, gen.GetThrustRange());
 
         // Any hit on the TV platform offers the video; it pays 30 coins.
-        Collider tv = Field<Transform>(gen, "endlessTv").GetComponent<Collider>();
+        Collider tv = TestGame.Field<Transform>(gen, "endlessTv").GetComponent<Collider>();
         EventManager.NewThrust(ref tv, false);
         TestGame.Run("wait 0.2");
         Assert.Equal(130, gm.Coins);
 
         // The knife moves on; platforms left behind return to the pool and every tenth one
         // generated gets the golden bag.
-        Transform weapon = Field<Transform>(gm, "curWeapon");
-        Transform bag = Field<Transform>(gen, "endlessGoldenBag");
-        for (int i = 0; i < 12 && Field<int>(gen, "genCountEndless") <= 10; i++)
+        Transform weapon = TestGame.Field<Transform>(gm, "curWeapon");
+        Transform bag = TestGame.Field<Transform>(gen, "endlessGoldenBag");
+        for (int i = 0; i < 12 && TestGame.Field<int>(gen, "genCountEndless") <= 10; i++)
         {
             Transform last = active.FindLast(t => t.parent == endless);
             weapon.position = last.position + Vector3.right * 90;
@@ -103,7 +98,7 @@ public class ModesTests
             EventManager.NewThrust(ref hit, true);
             EventManager.KnifeThrusted(last.position, true);
         }
-        Assert.True(Field<int>(gen, "genCountEndless") > 10);
+        Assert.True(TestGame.Field<int>(gen, "genCountEndless") > 10);
         Assert.False(active.Contains(platforms[0]) && platforms[0].position.x == -10f);
         Assert.True(bag.gameObject.activeSelf);
         Assert.Same(endless, bag.parent.parent);
@@ -139,7 +134,7 @@ public class ModesTests
         Assert.Equal(2, (int)gm.playerData.treesMaxHeight);
 
         // Above the revive height a fall offers a revive by video, three times in a round.
-        var popUp = Field<Transform>(TestGame.Find<GuiManager>(), "popUpReviveToReward").gameObject;
+        var popUp = TestGame.Field<Transform>(TestGame.Find<GuiManager>(), "popUpReviveToReward").gameObject;
         for (int i = 0; i < 3; i++)
         {
             if (i > 0) TestGame.Run("swipe 540 312 540 607", "wait 2.5");
@@ -152,7 +147,7 @@ public class ModesTests
         Assert.Equal(10f, gm.GetKnifePositionY(), 1);
         Assert.Equal(0, gm.CurrentNumberStat);
         // The new round shows the flag at the best height.
-        var flag = Field<Transform>(TestGame.Find<Generator>(), "treesFlag");
+        var flag = TestGame.Field<Transform>(TestGame.Find<Generator>(), "treesFlag");
         Assert.True(flag.gameObject.activeSelf);
         Assert.Equal("2", flag.GetComponentInChildren<TextMesh>().text);
     }
@@ -167,7 +162,7 @@ public class ModesTests
         Assert.Equal(GameMode.Target, gm.GetGeneratorMode());
         var board = TestGame.Find<TargetControl>().transform;
         var chest = TestGame.Find<TargetChestControl>();
-        var bars = Field<Transform[]>(TestGame.Find<TargetChestCounterControl>(), "bars");
+        var bars = TestGame.Field<Transform[]>(TestGame.Find<TargetChestCounterControl>(), "bars");
         var heights = new HashSet<float>();
         for (int i = 1; i <= 8; i++)
         {

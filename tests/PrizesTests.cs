@@ -27,11 +27,6 @@ public class PrizesTests
         while (sw.Elapsed.TotalSeconds < seconds) TestGame.Run("wait 0.5");
     }
 
-    static T Field<T>(object o, string name)
-    {
-        return (T)o.GetType().GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(o);
-    }
-
     [Fact]
     public void DailyPrizePaysCoinsThenGivesKnife()
     {
@@ -50,7 +45,7 @@ public class PrizesTests
         // A day later: slot 2 is knife 60; the shop opens on it, selected.
         Gm.playerDataU4.dailyPrizeLastDay = DateTime.UtcNow.AddDays(-1);
         TestGame.Run("focus on", "call DailyPrizeControl.ButtonCollectGift", "call DailyPrizeControl.ButtonGetGift", "wait 1");
-        Assert.Equal(ItemState.Selected, Field<ShopItems>(TestGame.Find<ShopManager>(), "shopData")[60].state);
+        Assert.Equal(ItemState.Selected, TestGame.Field<ShopItems>(TestGame.Find<ShopManager>(), "shopData")[60].state);
         Assert.Equal(GuiState.Weapons, Gui.GetCurrentGuiState());
         Assert.Equal(2, Gm.playerDataU4.dailyPrizeDay);
         Assert.Equal(AchivmentState.Open, Achs[18].state);
@@ -58,7 +53,7 @@ public class PrizesTests
         // The view of the last gift: claimed, with the timer.
         TestGame.Run("call GuiManager.ButtonHome", "call GuiManager.ButtonViewDailyPrize");
         Assert.Equal("Claimed", Days[1].statusText.text);
-        Assert.Equal("23", Field<GameObject>(TestGame.Find<DailyPrizeControl>(), "timerGo").transform.Find("H").GetComponent<UnityEngine.UI.Text>().text);
+        Assert.Equal("23", TestGame.Field<GameObject>(TestGame.Find<DailyPrizeControl>(), "timerGo").transform.Find("H").GetComponent<UnityEngine.UI.Text>().text);
     }
 
     [Fact]
@@ -107,16 +102,16 @@ public class PrizesTests
     {
         StartReturning();
         var gacha = TestGame.Find<GachaControl>();
-        Assert.True(Field<GameObject>(gacha, "readyMark").activeSelf);
+        Assert.True(TestGame.Field<GameObject>(gacha, "readyMark").activeSelf);
 
         Gm.playerData.lastGachaSpinDate = DateTime.UtcNow.AddHours(-4);
         TestGame.Run("call GuiManager.ButtonPlay", "call GuiManager.ButtonHome", "wait 1");
-        Assert.False(Field<GameObject>(gacha, "readyMark").activeSelf);
-        Assert.StartsWith("01:59:", Field<UnityEngine.UI.Text>(gacha, "counterText").text);
+        Assert.False(TestGame.Field<GameObject>(gacha, "readyMark").activeSelf);
+        Assert.StartsWith("01:59:", TestGame.Field<UnityEngine.UI.Text>(gacha, "counterText").text);
 
         // Just after a video there is none loaded: the reminder pop-up; declining schedules it.
         TestGame.Run("call GoldenShopControl.GetCoinsButton", "call GachaControl.ButtonGacha");
-        var remind = Field<GameObject>(gacha, "popUpRemind");
+        var remind = TestGame.Field<GameObject>(gacha, "popUpRemind");
         Assert.True(remind.activeSelf);
         Assert.Equal("01", remind.transform.Find("SpanH").GetComponent<UnityEngine.UI.Text>().text);
         TestGame.Run("call GachaControl.ButtonNo", "wait 1");
@@ -127,24 +122,24 @@ public class PrizesTests
 
         // The next video loaded: the skip pop-up; its video makes the spin free.
         TestGame.Run("call GachaControl.ButtonGacha");
-        Assert.True(Field<UnityEngine.UI.Button>(gacha, "skipButtonYes").interactable);
+        Assert.True(TestGame.Field<UnityEngine.UI.Button>(gacha, "skipButtonYes").interactable);
         TestGame.Run("call GachaControl.ButtonSkipYes", "wait 1");
-        Assert.False(Field<GameObject>(gacha, "popUpSkip").activeSelf);
-        Assert.True(Field<GameObject>(gacha, "readyMark").activeSelf);
+        Assert.False(TestGame.Field<GameObject>(gacha, "popUpSkip").activeSelf);
+        Assert.True(TestGame.Field<GameObject>(gacha, "readyMark").activeSelf);
 
         // Leaving the menu stops the counter.
         Gm.playerData.lastGachaSpinDate = DateTime.UtcNow.AddHours(-4);
         TestGame.Run("call GuiManager.ButtonPlay", "call GuiManager.ButtonHome");
-        Assert.NotNull(Field<Coroutine>(gacha, "counter"));
+        Assert.NotNull(TestGame.Field<Coroutine>(gacha, "counter"));
         TestGame.Run("call GuiManager.ButtonPlay");
-        Assert.Null(Field<Coroutine>(gacha, "counter"));
+        Assert.Null(TestGame.Field<Coroutine>(gacha, "counter"));
 
         // An open pop-up whose wait runs out closes itself.
         Gm.playerData.lastGachaSpinDate = DateTime.UtcNow.AddHours(-6).AddSeconds(4);
         TestGame.Run("call GachaControl.ButtonGacha");
-        Assert.True(Field<GameObject>(gacha, "popUpSkip").activeSelf);
+        Assert.True(TestGame.Field<GameObject>(gacha, "popUpSkip").activeSelf);
         WaitReal(5);
-        Assert.False(Field<GameObject>(gacha, "popUpSkip").activeSelf);
+        Assert.False(TestGame.Field<GameObject>(gacha, "popUpSkip").activeSelf);
     }
 
     [Fact]
@@ -153,8 +148,8 @@ public class PrizesTests
         StartReturning();
         string dir = Environment.GetEnvironmentVariable("GAME_DATA_DIR");
         TestGame.Run("call GuiManager.ButtonRate", "call GuiManager.ButtonFaceBook", "wait 0.1");
-        Assert.Equal("Rate the game", Field<UnityEngine.UI.Text>(TestGame.Find<TextNotificationManager>(), "notificationText").text);
-        Assert.Equal("sign", Field<Animator>(Gui, "signAchivmentsAnim").currentStateName);
+        Assert.Equal("Rate the game", TestGame.Field<UnityEngine.UI.Text>(TestGame.Find<TextNotificationManager>(), "notificationText").text);
+        Assert.Equal("sign", TestGame.Field<Animator>(Gui, "signAchivmentsAnim").currentStateName);
         Assert.Equal(AchivmentState.Open, Achs[4].state);
         Assert.Equal(AchivmentState.Open, Achs[5].state);
 
@@ -168,7 +163,7 @@ public class PrizesTests
         TestGame.Run("call AchivmentsManager.RewardButton", "wait 1");
         Assert.Equal(500, Gm.playerData.coins);
         Assert.False(pop.activeSelf);
-        Assert.Equal("signNone", Field<Animator>(Gui, "signAchivmentsAnim").currentStateName);
+        Assert.Equal("signNone", TestGame.Field<Animator>(Gui, "signAchivmentsAnim").currentStateName);
 
         TestGame.Relaunch(dir);
         Assert.Equal(AchivmentState.Rewarded, Achs[5].state);

@@ -9,17 +9,7 @@ using Xunit;
 /// <summary>Jobs 7 and 8: the weapons shop and the golden shop, and the rules they rest on.</summary>
 public class ShopTests
 {
-    static object F(object o, string name)
-    {
-        for (Type t = o.GetType(); t != null; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly);
-            if (f != null) return f.GetValue(o);
-        }
-        throw new MissingFieldException(name);
-    }
-
-    static ShopItems Data() { return (ShopItems)F(TestGame.Find<ShopManager>(), "shopData"); }
+    static ShopItems Data() { return (ShopItems)TestGame.Field<object>(TestGame.Find<ShopManager>(), "shopData"); }
 
     static ShopItem Item(string name)
     {
@@ -29,7 +19,7 @@ public class ShopTests
         return null;
     }
 
-    static bool Shown(string field) { return ((Transform)F(TestGame.Find<ShopManager>(), field)).gameObject.activeSelf; }
+    static bool Shown(string field) { return ((Transform)TestGame.Field<object>(TestGame.Find<ShopManager>(), field)).gameObject.activeSelf; }
 
     /// <summary>The first launch's tutorials are done, as after the first rounds.</summary>
     static string StartPastTutorials()
@@ -56,19 +46,19 @@ public class ShopTests
 
         TestGame.Run("toggle PocketKnife");
         Assert.True(Shown("buyButton"));
-        Assert.Equal(1, (int)F(WeaponPreview3D.Instance, "curIndex"));
+        Assert.Equal(1, (int)TestGame.Field<object>(WeaponPreview3D.Instance, "curIndex"));
         int price = Item("PocketKnife").isNowSale ? 70 : 100;
         TestGame.Run("call ShopManager.BuyButton");
         Assert.Equal(100 - price, gm.Coins);
         Assert.Equal(ItemState.Selected, Item("PocketKnife").state);
-        Assert.Equal(2, (int)F(gm, "curWeaponIndex"));
+        Assert.Equal(2, (int)TestGame.Field<object>(gm, "curWeaponIndex"));
 
         TestGame.Run("toggle KitchenKnife");
         Assert.Equal(ItemState.Selected, Item("KitchenKnife").state);
         Assert.Equal(ItemState.Open, Item("PocketKnife").state);
         TestGame.Run("call GuiManager.ButtonPlay", "wait 0.5");
-        Assert.Equal("KitchenKnife", ((Transform)F(gm, "curWeapon")).name);
-        Assert.True(((Transform)F(gm, "curWeapon")).gameObject.activeSelf);
+        Assert.Equal("KitchenKnife", ((Transform)TestGame.Field<object>(gm, "curWeapon")).name);
+        Assert.True(((Transform)TestGame.Field<object>(gm, "curWeapon")).gameObject.activeSelf);
 
         TestGame.Run("focus off");
         TestGame.Relaunch(dir);
@@ -95,7 +85,7 @@ public class ShopTests
         TestGame.Run("toggle PartnerKnife", "call ShopManager.VisitWeaponSite");
         Engine.Log = print;
         Assert.True(Shown("getCoinsButton"));
-        Assert.True(((GameObject)F(WeaponPreview3D.Instance, "closedMark")).activeSelf);
+        Assert.True(((GameObject)TestGame.Field<object>(WeaponPreview3D.Instance, "closedMark")).activeSelf);
         Assert.Contains("OpenURL https://example.com/partner-knife", log);
 
         // Scalpel costs three videos: each lowers the count, the last one gives it.
@@ -115,18 +105,18 @@ public class ShopTests
         UnityPurchasing.PayNextPurchaseForTest();
         TestGame.Run("call ShopManager.BuyButtonUSD", "wait 0.2");
         Assert.Equal(ItemState.Selected, Item("RocketAxe").state);
-        Assert.Equal(30, (int)F(gm, "curWeaponIndex"));
-        Assert.Equal(3, (int)F(gm, "coinsMultiplier"));
+        Assert.Equal(30, (int)TestGame.Field<object>(gm, "curWeaponIndex"));
+        Assert.Equal(3, (int)TestGame.Field<object>(gm, "coinsMultiplier"));
 
         // The list shows the selected weapon's page; a leftward drag pages on, a short one snaps back.
         AutoScroller scroller = TestGame.Find<AutoScroller>();
         TestGame.Run("wait 1.5");
-        Assert.Equal("M", F(scroller, "state").ToString());
+        Assert.Equal("M", TestGame.Field<object>(scroller, "state").ToString());
         TestGame.Run("swipe 900 900 100 900", "wait 1.5");
-        Assert.Equal("H", F(scroller, "state").ToString());
+        Assert.Equal("H", TestGame.Field<object>(scroller, "state").ToString());
         TestGame.Run("swipe 500 900 480 900", "wait 1.5");
-        Assert.Equal("H", F(scroller, "state").ToString());
-        Assert.Equal(-1990f, ((RectTransform)F(scroller, "rect")).offsetMin.x, 1);
+        Assert.Equal("H", TestGame.Field<object>(scroller, "state").ToString());
+        Assert.Equal(-1990f, ((RectTransform)TestGame.Field<object>(scroller, "rect")).offsetMin.x, 1);
     }
 
     [Fact]
@@ -134,11 +124,11 @@ public class ShopTests
     {
         TestGame.Start();
         TestGame.Run("call GuiManager.ButtonSetDisclaimer false", "call GuiManager.ButtonWeapons", "wait 0.2");
-        RectTransform rect = (RectTransform)F(TestGame.Find<AutoScroller>(), "rect");
+        RectTransform rect = (RectTransform)TestGame.Field<object>(TestGame.Find<AutoScroller>(), "rect");
         Assert.Equal(-1990f, rect.offsetMin.x, 1);
         TestGame.Run("swipe 900 900 100 900", "wait 4");
         Assert.Equal(0f, rect.offsetMin.x, 1);
-        Assert.Equal("L", F(TestGame.Find<AutoScroller>(), "state").ToString());
+        Assert.Equal("L", TestGame.Field<object>(TestGame.Find<AutoScroller>(), "state").ToString());
     }
 
     [Fact]
@@ -202,7 +192,7 @@ public class ShopTests
         int coins = gm.Coins;
         TestGame.Run("call GoldenShopControl.GetCoinsButton", "wait 0.2");
         Assert.Equal(coins, gm.Coins);
-        Assert.True(((GameObject)F(TestGame.Find<GuiManager>(), "popUpWatchingVideoCD")).activeSelf);
+        Assert.True(((GameObject)TestGame.Field<object>(TestGame.Find<GuiManager>(), "popUpWatchingVideoCD")).activeSelf);
 
         gm.playerDataU2.lastRewardVideoWatching = DateTime.UtcNow.AddMinutes(-minutes + 1);
         Assert.False(gm.CheckVideoLimit());
@@ -219,13 +209,13 @@ public class ShopTests
         GuiManager gui = TestGame.Find<GuiManager>();
         Application.internetReachability = NetworkReachability.NotReachable;
         TestGame.Run("call GuiManager.ButtonGoldenShop");
-        Assert.True(((Transform)F(gui, "popUpNoConnection")).gameObject.activeSelf);
+        Assert.True(((Transform)TestGame.Field<object>(gui, "popUpNoConnection")).gameObject.activeSelf);
         Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         TestGame.Run("call GuiManager.ButtonConnectionInfoOk", "call GuiManager.ButtonGoldenShop");
         Assert.True(gui.IsAnyModalWindowOpened());
 
         GoldenShopControl shop = TestGame.Find<GoldenShopControl>();
-        GameObject earned = (GameObject)F(shop, "popupEarnedGold");
+        GameObject earned = (GameObject)TestGame.Field<object>(shop, "popupEarnedGold");
         TestGame.Run("call GoldenShopControl.GetCoinsButton", "wait 0.2");
         Assert.Equal(1099, gm.Coins);
         Assert.True(earned.activeSelf);
@@ -236,29 +226,29 @@ public class ShopTests
                      "wait 0.2", "call GoldenShopControl.ButtonNoAds", "wait 0.2", "call GuiManager.ButtonRestoreIAP", "wait 0.2");
         Assert.Equal(1099, gm.Coins);
         Assert.False(gm.playerData.weaponsPack3 || gm.playerData.noAds);
-        Assert.False(((Transform)F(gui, "popUpRestoreComplete")).gameObject.activeSelf);
+        Assert.False(((Transform)TestGame.Field<object>(gui, "popUpRestoreComplete")).gameObject.activeSelf);
 
         // No-ads is the starter pack: coins and the video-priced weapons too.
         UnityPurchasing.PayNextPurchaseForTest();
         TestGame.Run("call GoldenShopControl.ButtonNoAds", "wait 0.2");
         Assert.True(gm.playerData.noAds && gm.playerData.starterPack);
-        Assert.False(((Transform)F(gui, "noAdsButton")).gameObject.activeSelf);
+        Assert.False(((Transform)TestGame.Field<object>(gui, "noAdsButton")).gameObject.activeSelf);
         Assert.Equal(6099, gm.Coins);
         Assert.Equal(ItemState.Open, Item("Scalpel").state);
 
         UnityPurchasing.PayNextPurchaseForTest();
         TestGame.Run("call GoldenShopControl.ButtonGetCoinsPack 1", "wait 0.2");
         Assert.Equal(56099, gm.Coins);
-        Assert.True(((GameObject)F(shop, "popupBuyGold")).activeSelf);
+        Assert.True(((GameObject)TestGame.Field<object>(shop, "popupBuyGold")).activeSelf);
         UnityPurchasing.PayNextPurchaseForTest();
         TestGame.Run("call GoldenShopControl.ButtonGetWeaponsPack 3", "wait 0.2");
         Assert.True(gm.playerData.weaponsPack3);
         foreach (int i in new[] { 26, 29, 10, 27 }) Assert.NotEqual(ItemState.Closed, Data()[i].state);
-        Assert.False(((GameObject)F(shop, "weaponsPack3Button")).activeSelf);
-        Assert.True(((GameObject)F(shop, "popupComplete")).activeSelf);
+        Assert.False(((GameObject)TestGame.Field<object>(shop, "weaponsPack3Button")).activeSelf);
+        Assert.True(((GameObject)TestGame.Field<object>(shop, "popupComplete")).activeSelf);
         TestGame.Run("call GoldenShopControl.ButtonBuyComplete", "call GoldenShopControl.ButtonBuyGoldOk", "wait 0.5");
-        Assert.False(((GameObject)F(shop, "popupComplete")).activeSelf);
-        Assert.False(((GameObject)F(shop, "popupBuyGold")).activeSelf);
+        Assert.False(((GameObject)TestGame.Field<object>(shop, "popupComplete")).activeSelf);
+        Assert.False(((GameObject)TestGame.Field<object>(shop, "popupBuyGold")).activeSelf);
     }
 
     [Fact]
@@ -274,6 +264,6 @@ public class ShopTests
             TestGame.Run("call GoldenShopControl.GetCoinsButton", "wait 0.2", "call GoldenShopControl.ButtonEarnedGoldOk");
             Assert.Equal(coins + tier.Item2, gm.Coins);
         }
-        Assert.Equal("100", ((Text)F(TestGame.Find<GoldenShopControl>(), "coinsRewardText")).text);
+        Assert.Equal("100", ((Text)TestGame.Field<object>(TestGame.Find<GoldenShopControl>(), "coinsRewardText")).text);
     }
 }

@@ -6,13 +6,8 @@ using Xunit;
 
 public class SpecialWeaponsTests
 {
-    static object F(Component c, string name)
-    {
-        return c.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(c);
-    }
-
-    static bool Emits(Component c, string name) { return ((ParticleSystem)F(c, name)).emission.enabled; }
-    static bool On(Component c, string name) { return ((GameObject)F(c, name)).activeSelf; }
+    static bool Emits(Component c, string name) { return ((ParticleSystem)TestGame.Field<object>(c, name)).emission.enabled; }
+    static bool On(Component c, string name) { return ((GameObject)TestGame.Field<object>(c, name)).activeSelf; }
     static string State(Component c) { return c.GetComponent<Animator>().currentStateName; }
 
     /// <summary>Equipped through the shop's grant, thrown: (in flight, stuck, fallen) checks per weapon.</summary>

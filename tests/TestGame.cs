@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -44,5 +45,30 @@ public static class TestGame
     public static T Find<T>() where T : UnityEngine.Object
     {
         return UnityEngine.Object.FindObjectOfType<T>();
+    }
+
+    const BindingFlags Any = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly;
+
+    /// <summary>A field (else a property) of the object or its base classes, private ones too.</summary>
+    public static T Field<T>(object o, string name)
+    {
+        for (Type t = o.GetType(); t != null; t = t.BaseType)
+        {
+            FieldInfo f = t.GetField(name, Any);
+            if (f != null) return (T)f.GetValue(o);
+            PropertyInfo p = t.GetProperty(name, Any);
+            if (p != null) return (T)p.GetValue(o);
+        }
+        throw new MissingMemberException(name);
+    }
+
+    public static void SetField(object o, string name, object value)
+    {
+        for (Type t = o.GetType(); t != null; t = t.BaseType)
+        {
+            FieldInfo f = t.GetField(name, Any);
+            if (f != null) { f.SetValue(o, value); return; }
+        }
+        throw new MissingFieldException(name);
     }
 }
