@@ -27,6 +27,9 @@ public static class GameHost
         if (sounds != null) sounds.Save();
         Engine.EndScene();
         for (int i = 0; i < 5; i++) Engine.Frame();
+        // A device gives the app focus when it opens.
+        Engine.Send("OnApplicationFocus", true);
+        Engine.Frame();
     }
 
     public static void Execute(string line)

@@ -87,7 +87,8 @@ public class LaunchTests
         Assert.Equal(ItemState.Open, gm.playerData.weaponStates[3]);
         Assert.False(gm.playerData.swipeTutor);
         Assert.False(gm.playerData.collectComboTutor);
-        Assert.Equal(GuiState.Menu, TestGame.Find<GuiManager>().GetCurrentGuiState());
+        // The start gives the app focus: a returning player's new day offers the daily prize.
+        Assert.Equal(GuiState.DailyPrize, TestGame.Find<GuiManager>().GetCurrentGuiState());
         Assert.Equal(platform, TestGame.Field<Transform>(gen, "lastEndlessThrustedPlatform").name);
         Assert.Equal(layout, TestGame.Field<List<Transform>>(gen, "activePoolEndless").Select(t => t.name + t.position).ToArray());
     }

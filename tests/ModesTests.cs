@@ -143,6 +143,11 @@ public class ModesTests
             Assert.Equal(GameState.GamePlay, gm.gameState);
             Assert.Equal(y, gm.GetKnifePositionY(), 1);
         }
+        // The videos' pauses took the lock: past the swipe tutorial, the next pause in play shows the pause pop-up.
+        gm.playerData.swipeTutor = false;
+        TestGame.Run("pause", "resume");
+        Assert.True(TestGame.Field<GameObject>(TestGame.Find<GuiManager>(), "popUpPause").activeSelf);
+        TestGame.Run("call GuiManager.ButtonPauseOk", "wait 1");
         TestGame.Run("swipe 540 312 540 607", "wait 2.5");
         Assert.Equal(10f, gm.GetKnifePositionY(), 1);
         Assert.Equal(0, gm.CurrentNumberStat);

@@ -30,8 +30,11 @@ public class PrizesTests
     [Fact]
     public void DailyPrizePaysCoinsThenGivesKnife()
     {
-        StartReturning();
-        TestGame.Run("focus on");
+        // The start gives the app focus: a returning player's launch offers the prize.
+        string dir = TestGame.Start();
+        Gm.playerData.swipeTutor = false;
+        TestGame.Run("quit");
+        TestGame.Relaunch(dir);
         Assert.Equal(GuiState.DailyPrize, Gui.GetCurrentGuiState());
         Assert.Equal("Today", Days[0].statusText.text);
 
@@ -42,9 +45,11 @@ public class PrizesTests
         Assert.Equal(1, Gm.playerDataU4.dailyPrizeDay);
         Assert.Equal(GuiState.Menu, Gui.GetCurrentGuiState());
 
-        // A day later: slot 2 is knife 60; the shop opens on it, selected.
+        // The claim saved a day earlier: the next launch offers slot 2, knife 60; the shop opens on it, selected.
         Gm.playerDataU4.dailyPrizeLastDay = DateTime.UtcNow.AddDays(-1);
-        TestGame.Run("focus on", "call DailyPrizeControl.ButtonCollectGift", "call DailyPrizeControl.ButtonGetGift", "wait 1");
+        TestGame.Run("quit");
+        TestGame.Relaunch(dir);
+        TestGame.Run("call DailyPrizeControl.ButtonCollectGift", "call DailyPrizeControl.ButtonGetGift", "wait 1");
         Assert.Equal(ItemState.Selected, TestGame.Field<ShopItems>(TestGame.Find<ShopManager>(), "shopData")[60].state);
         Assert.Equal(GuiState.Weapons, Gui.GetCurrentGuiState());
         Assert.Equal(2, Gm.playerDataU4.dailyPrizeDay);

@@ -102,6 +102,7 @@ public class ShopTests
         Assert.True(Shown("buyButtonUSD"));
         TestGame.Run("call ShopManager.BuyButtonUSD", "wait 0.2");
         Assert.Equal(ItemState.Closed, Item("RocketAxe").state);
+        Assert.False(gm.LockPause); // the purchase screen's pause took the lock
         UnityPurchasing.PayNextPurchaseForTest();
         TestGame.Run("call ShopManager.BuyButtonUSD", "wait 0.2");
         Assert.Equal(ItemState.Selected, Item("RocketAxe").state);

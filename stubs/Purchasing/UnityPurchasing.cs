@@ -1,4 +1,4 @@
-// Stand-in for Unity IAP (UnityEngine.Purchasing): a store that lists products with prices and answers every purchase unpaid.
+// Stand-in for Unity IAP (UnityEngine.Purchasing): a store that lists products with prices and answers every purchase unpaid; its purchase screen pauses the app.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -77,8 +77,11 @@ namespace UnityEngine.Purchasing
                 {
                     product.receipt = Receipt(product);
                 }
+                // The purchase screen covers the app until the store answers.
+                Engine.Send("OnApplicationPause", true);
                 Later(() =>
                 {
+                    Engine.Send("OnApplicationPause", false);
                     if (paid)
                     {
                         listener.ProcessPurchase(new PurchaseEventArgs(product));

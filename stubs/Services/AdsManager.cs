@@ -1,4 +1,4 @@
-// Stand-in for the ad network wrapper (AdsManager): rewarded videos are always loaded and complete; banners print.
+// Stand-in for the ad network wrapper (AdsManager): rewarded videos are always loaded and complete, pausing the app while they play; banners print.
 using System;
 using UnityEngine;
 
@@ -14,6 +14,7 @@ public class AdsManager : MonoBehaviour
         {
             Action reward = pendingReward;
             pendingReward = null;
+            Engine.Send("OnApplicationPause", false);
             reward();
         }
         else if (!rewardedVideoLoaded)
@@ -48,5 +49,7 @@ public class AdsManager : MonoBehaviour
         Debug.Log("Ads rewarded video " + place);
         rewardedVideoLoaded = false;
         pendingReward = onComplete ?? (() => { });
+        // A video covers the app as a device's ad does: the app is paused until it closes.
+        Engine.Send("OnApplicationPause", true);
     }
 }
