@@ -157,6 +157,7 @@ public class KnifeControl : MonoBehaviour {
         knifeForced = false;
         canKnifeForce = true;
         gameOver = false;
+        SetParametrs();
 
         // anim is set only when animated is true, so the animated check must come first.
         if (animated && anim.isInitialized) {

@@ -256,12 +256,17 @@ public class CloudTests
             Environment.SetEnvironmentVariable("KNIFE_PARAMS_URL", url + "Knifes/KnifesParametrs.txt");
             TestGame.Start();
             WaitForDownload(TestGame.Find<KnifesJsonParametrs>());
-            Assert.Equal(2.0f, Force("KitchenKnife"));
+            Assert.Equal(5.3f, Force("KitchenKnife"));
             Assert.Equal(string.Empty, KnifesJsonParametrs.Get("NoSuchKnife").GetName());
 
-            File.WriteAllText(file, bundled.Replace("\"name\":\"KitchenKnife\",\"forceRatio\":2.0", "\"name\":\"KitchenKnife\",\"forceRatio\":3.5"));
+            File.WriteAllText(file, bundled.Replace("\"name\":\"KitchenKnife\",\"forceRatio\":5.3", "\"name\":\"KitchenKnife\",\"forceRatio\":3.5"));
             MenuDownload();
             Assert.Equal(3.5f, Force("KitchenKnife"));
+            // The next return to the menu restarts the knife with it; the next play throws with it.
+            TestGame.Run("call GuiManager.ButtonPlay", "call GuiManager.ButtonHome", "call GuiManager.ButtonPlay");
+            Transform knife = TestGame.Field<Transform>(TestGame.Find<GameManager>(), "curWeapon");
+            Assert.Equal("KitchenKnife", knife.name);
+            Assert.Equal(3.5f, TestGame.Field<float>(knife.GetComponent<KnifeControl>(), "forceRatio"));
 
             server.Stop();
             MenuDownload();

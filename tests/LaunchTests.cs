@@ -108,7 +108,12 @@ public class LaunchTests
         Assert.True(json.TryLoad("unused", "save1", out PlayerData back));
 
         foreach (FieldInfo f in typeof(PlayerData).GetFields())
-            Assert.True(JsonConvert.SerializeObject(f.GetValue(data)) == JsonConvert.SerializeObject(f.GetValue(back)), f.Name);
+        {
+            object a = f.GetValue(data), b = f.GetValue(back);
+            // A date may come back in local time (lastShopGetCoins): the same instant.
+            if (a is DateTime) { a = ((DateTime)a).ToUniversalTime(); b = ((DateTime)b).ToUniversalTime(); }
+            Assert.True(JsonConvert.SerializeObject(a) == JsonConvert.SerializeObject(b), f.Name);
+        }
     }
 
     static object Sample(Type t, int n)

@@ -203,6 +203,30 @@ public class ShopTests
     }
 
     [Fact]
+    public void CoinVideoTimeComesBackInLocalTime()
+    {
+        // Tokyo (UTC+9): the last video's time is stored and compared in local time, so the tier
+        // after a relaunch starts again from 100.
+        string tz = Environment.GetEnvironmentVariable("TZ");
+        Environment.SetEnvironmentVariable("TZ", "Asia/Tokyo");
+        TimeZoneInfo.ClearCachedData();
+        try
+        {
+            string dir = StartPastTutorials();
+            TestGame.Run("call GuiManager.ButtonGoldenShop", "call GoldenShopControl.GetCoinsButton", "wait 0.2",
+                         "call GoldenShopControl.ButtonEarnedGoldOk", "wait 0.5", "quit");
+            TestGame.Relaunch(dir);
+            TestGame.Run("call GuiManager.ButtonGoldenShop");
+            Assert.Equal("100", TestGame.Field<Text>(TestGame.Find<GoldenShopControl>(), "coinsRewardText").text);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("TZ", tz);
+            TimeZoneInfo.ClearCachedData();
+        }
+    }
+
+    [Fact]
     public void GoldenShopPaysVideosAndPaidPacksOnly()
     {
         StartPastTutorials();

@@ -161,7 +161,8 @@ namespace Scripts.Tools
             var data = new PlayerData();
             data.lastGachaSpinDate = json.lastGachaSpinDate;
             data.lastBeesFalling = json.lastBeesFalling;
-            data.lastShopGetCoins = json.lastShopGetCoins;
+            // GoldenShopControl stores and compares this one in local time.
+            data.lastShopGetCoins = ((DateTime)json.lastShopGetCoins).ToLocalTime();
             data.lastNewSale = json.lastNewSale;
             data.lastEndlessNewRecordShare = json.lastEndlessNewRecordShare;
             data.gachaOpenCount = json.gachaOpenCount;
