@@ -50,7 +50,6 @@ public static partial class SceneBuilder
         golden.AddComponent<GoldenShopControl>();
         GameObject sound = Go("SoundController");
         sound.AddComponent<SoundController>();
-        Set(sound.GetComponent<SoundController>(), "grassColliders", new[] { Go("Grass", sound.transform).AddComponent<BoxCollider>() });
         GameObject knifes = Go("KnifesJsonParametrs");
         Set(knifes.AddComponent<KnifesJsonParametrs>(), "enabled", true);
         GameObject es = Go("EventSystem");

@@ -14,7 +14,7 @@ public static partial class SceneBuilder
 
         GameObject floor = Go("Floor", world, true, "GameOverTrigger");
         floor.transform.position = new Vector3(0, -40, 0);
-        Box(floor, Vector3.zero, new Vector3(100000, 10, 50));
+        Set(Object.FindObjectOfType<SoundController>(), "grassColliders", new[] { Box(floor, Vector3.zero, new Vector3(100000, 10, 50)) });
 
         // The golden bag goes on a platform's first child (its model, or the moving part).
         foreach (Transform platform in world.Find("Endless")) Go("Model", platform);

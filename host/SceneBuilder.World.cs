@@ -101,7 +101,7 @@ public static partial class SceneBuilder
         Set(gen, "endlessObstacleRatio", 30f);
         Set(gen, "endlessCoinsRatio", 40f);
         Set(gen, "endlessModeResetDistance", 80);
-        Set(gen, "endlessModeMinActivePool", 8);
+        Set(gen, "endlessModeMinActivePool", 14);
         Set(gen, "endlessGoldenBagRepeat", 10);
         Set(gen, "endlessTVRepeat", 7);
         Set(gen, "endlessColor", new Color(0.5f, 0.5f, 0.6f));

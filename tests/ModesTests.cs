@@ -67,39 +67,33 @@ public class ModesTests
         var gm = TestGame.Find<GameManager>();
         var gen = TestGame.Find<Generator>();
         Transform endless = TestGame.Field<Transform>(gen, "endless");
-        List<Transform> active = TestGame.Field<List<Transform>>(gen, "activePoolEndless");
-        List<Transform> platforms = active.FindAll(t => t.parent == endless);
+        Transform tv = TestGame.Field<Transform>(gen, "endlessTv");
+        Transform bag = TestGame.Field<Transform>(gen, "endlessGoldenBag");
 
-        // A hit two platforms ahead counts both, not the stuff, coins and obstacles between them.
-        Assert.True(active.IndexOf(platforms[2]) > 3);
-        Collider col = platforms[2].GetComponent<Collider>();
-        EventManager.NewThrust(ref col, true);
-        Assert.Equal(2, gen.GetThrustRange());
-        Assert.Equal(2, gen.GetDistanceToGoldenBug());
-        // The same platform again (not a new thrust) leaves the count.
-        EventManager.NewThrust(ref col, false);
-        Assert.Equal(2, gen.GetThrustRange());
+        // A short throw falls on the floor, the grass; nothing counts and the knife starts over.
+        int played = AudioSource.playedClips.Count;
+        TestGame.Run("swipe 540 312 580 900", "wait 4");
+        Assert.Equal(-10f, gm.GetKnifePositionX(), 0);
+        Assert.Equal(0, gm.playerData.endlessTotalObjects);
+        Assert.Contains(AudioSource.playedClips.Skip(played), c => c.EndsWith("FailGrass"));
 
-        // Any hit on the TV platform offers the video; it pays 30 coins.
-        Collider tv = TestGame.Field<Transform>(gen, "endlessTv").GetComponent<Collider>();
-        EventManager.NewThrust(ref tv, false);
-        TestGame.Run("wait 0.2");
+        // A stick two platforms ahead counts both, not the stuff, coins and obstacles between them.
+        TestGame.Run("swipe 540 312 620 912", "wait 4", "swipe 540 312 630 1062", "wait 4");
+        Assert.Equal("EndlessPlatform8", TestGame.Field<Transform>(gen, "lastEndlessThrustedPlatform").name);
+        Assert.Equal(2, gen.GetThrustRange());
+        Assert.Equal(3, gen.GetDistanceToGoldenBug());
+        Assert.Equal(3, gm.playerData.endlessTotalObjects);
+
+        // Platforms keep coming ahead of the knife; the seventh after the start is the TV, which
+        // offers a video, and a stick in it plays the video, which pays 30 coins.
+        TestGame.Run("swipe 540 312 590 1037", "wait 4", "swipe 540 312 580 1062", "wait 4", "swipe 540 312 580 1062", "wait 4");
+        Assert.True(tv.GetChild(0).gameObject.activeInHierarchy);
+        TestGame.Run("swipe 540 312 570 1062", "wait 4");
+        Assert.Same(tv, TestGame.Field<Transform>(gen, "lastEndlessThrustedPlatform"));
         Assert.Equal(130, gm.Coins);
 
-        // The knife moves on; platforms left behind return to the pool and every tenth one
-        // generated gets the golden bag.
-        Transform weapon = TestGame.Field<Transform>(gm, "curWeapon");
-        Transform bag = TestGame.Field<Transform>(gen, "endlessGoldenBag");
-        for (int i = 0; i < 12 && TestGame.Field<int>(gen, "genCountEndless") <= 10; i++)
-        {
-            Transform last = active.FindLast(t => t.parent == endless);
-            weapon.position = last.position + Vector3.right * 90;
-            Collider hit = last.GetComponent<Collider>();
-            EventManager.NewThrust(ref hit, true);
-            EventManager.KnifeThrusted(last.position, true);
-        }
+        // Past ten generated, the next platform holds the golden bag.
         Assert.True(TestGame.Field<int>(gen, "genCountEndless") > 10);
-        Assert.False(active.Contains(platforms[0]) && platforms[0].position.x == -10f);
         Assert.True(bag.gameObject.activeSelf);
         Assert.Same(endless, bag.parent.parent);
 
