@@ -28,8 +28,7 @@ public static class GameHost
         Engine.EndScene();
         for (int i = 0; i < 5; i++) Engine.Frame();
         // A device gives the app focus when it opens.
-        Engine.Send("OnApplicationFocus", true);
-        Engine.Frame();
+        Execute("focus on");
     }
 
     public static void Execute(string line)
