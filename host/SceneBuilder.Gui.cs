@@ -231,10 +231,14 @@ public static partial class SceneBuilder
         LanguageControl lc = Go("LanguageControl", language).AddComponent<LanguageControl>();
         ToggleGroup lg = Go("Languages", lc.transform).AddComponent<ToggleGroup>();
         Set(lc, "toggleGroup", lg);
+        Set(lc, "checkColor", new Color32(255, 200, 0, 255));
+        Set(lc, "uncheckColor", new Color32(160, 160, 160, 255));
         foreach (string l in new[] { "English", "Russian", "German", "French", "Spanish", "Italian", "Portuguese", "Japanese",
                                      "Korean", "ChineseSimplified", "ChineseTraditional", "Turkish", "Polish", "Ukrainian" })
         {
             Toggle t = Go(l, lg.transform).AddComponent<Toggle>();
+            // The scene's toggle that is on until the saved language's is turned on.
+            t.isOn = l == "English";
             t.group = lg;
             Label("Label", t.transform, l);
         }

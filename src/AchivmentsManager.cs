@@ -85,12 +85,19 @@ public class AchivmentsManager : MonoBehaviour
     {
         var states = gameManager.playerData.achivmentStates;
         // An empty list means nothing was ever saved, so it is filled once; after that it is
-        // overwritten in place by index and must be at least as long as the asset.
+        // overwritten in place by index, and an achievement the save does not hold yet is added.
         if (states.Count > 0)
         {
             for (int i = 0; i < achivmentsData.Length; i++)
             {
-                states[i] = achivmentsData[i].state;
+                if (i < states.Count)
+                {
+                    states[i] = achivmentsData[i].state;
+                }
+                else
+                {
+                    states.Add(achivmentsData[i].state);
+                }
             }
         }
         else

@@ -54,6 +54,7 @@ public class CameraControl : MonoBehaviour
 
     private Coroutine buttonMoveCoroutine = null;
     private Coroutine moveXCoroutine = null;
+    private Coroutine moveYCoroutine = null;
     private Coroutine cameraKnifeLook = null;
     private Coroutine movingRotateLeftCoroutine = null;
 
@@ -123,11 +124,19 @@ public class CameraControl : MonoBehaviour
         switch (generator.mode)
         {
             case GameMode.Endless:
+                if (moveXCoroutine != null)
+                {
+                    StopCoroutine(moveXCoroutine);
+                }
                 moveXCoroutine = StartCoroutine(MoveX(pos.x + offsetX));
                 break;
 
             case GameMode.Trees:
-                StartCoroutine(MoveY(pos.y + offsetY));
+                if (moveYCoroutine != null)
+                {
+                    StopCoroutine(moveYCoroutine);
+                }
+                moveYCoroutine = StartCoroutine(MoveY(pos.y + offsetY));
                 break;
         }
     }

@@ -36,7 +36,12 @@ public class EndlessPrizeCounterControl : MonoBehaviour
         // bonus is reached.
         int autt = generator.GetDistanceToGoldenBug();
         autt = Mathf.Clamp(autt, 0, bars.Length);
-        // Hides every bar first so only the first autt bars end up visible.
+        // Hides every bar first so only the first autt bars end up visible; a full prize's
+        // pending hide would erase them.
+        if (disableBarsCoroutine != null)
+        {
+            StopCoroutine(disableBarsCoroutine);
+        }
         DisableEnableBars(bars.Length, false);
         if (animated)
         {

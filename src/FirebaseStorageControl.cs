@@ -41,10 +41,12 @@ public class FirebaseStorageControl : MonoBehaviour
 
     private void Start()
     {
-        // The cloud account is this install's own id, made once and kept in PlayerPrefs.
+        // The cloud account is this install's own id, made once and kept in PlayerPrefs with a
+        // random password of its own, so the id that the mail shows does not open the account.
         if (string.IsNullOrEmpty(PlayerPrefs.GetString("deviceId")))
         {
             PlayerPrefs.SetString("deviceId", Guid.NewGuid().ToString("N"));
+            PlayerPrefs.SetString("cloudPassword", Guid.NewGuid().ToString("N"));
             PlayerPrefs.Save();
         }
         Init(PlayerPrefs.GetString("deviceId"));
@@ -54,7 +56,8 @@ public class FirebaseStorageControl : MonoBehaviour
     {
         localUserId = id;
         userMail = string.Format("{0}@players.example", GetValidId(localUserId));
-        userPassword = string.Format("{0}", localUserId);
+        // An install made before the password was kept still signs in with its id.
+        userPassword = PlayerPrefs.GetString("cloudPassword", localUserId);
         
        StartCoroutine(SignIn());
     }
@@ -246,7 +249,8 @@ public class FirebaseStorageControl : MonoBehaviour
         
         try
         {
-            BinaryFormatter formatter = new BinaryFormatter();
+            // The bytes come from the cloud, so only the save's own types are read back.
+            BinaryFormatter formatter = new BinaryFormatter { Binder = new CloudSaveBinder() };
 
             using (var stream = new MemoryStream(cloudSaveData))
             {

@@ -98,8 +98,8 @@ public class FlamethrowerControl : MonoBehaviour
         {
             SoundManager.Play("flamethrowerStart");
             soundLink = SoundManager.PlayLooped("flamethrowerFire");
-            run = true;
         }
+        run = true;
         particlesMainGo.SetActive(true);
     }
 }

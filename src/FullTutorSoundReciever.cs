@@ -10,8 +10,13 @@ public class FullTutorSoundReciever : MonoBehaviour
     private void Awake()
     {
         sc = FindObjectOfType<SoundController>();
-        // Subscribed once in Awake and never removed in this class.
+        // Subscribed once in Awake and removed in OnDestroy.
         EventManager.onFullTutorFinished += StartMainTheme;
+    }
+
+    private void OnDestroy()
+    {
+        EventManager.onFullTutorFinished -= StartMainTheme;
     }
 
     /// <summary>

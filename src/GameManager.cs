@@ -1754,8 +1754,8 @@ public class GameManager : MonoBehaviour
                 break;
         }
 
-        // Subscribing again on each idle can add several copies of the handler; DisableTutor
-        // removes only one copy for each time all flags end up cleared.
+        // Removed first, so each idle leaves one copy of the handler.
+        EventManager.onKnifeSwiped -= DisableTutor;
         EventManager.onKnifeSwiped += DisableTutor;
 
         Tutor();

@@ -788,9 +788,8 @@ public class Generator : MonoBehaviour
             return;
         }
         Transform currentPlatform = endlessGoldenBagPlatforms[0];
-        // The check is on target's child count, not on the chosen platform. GetChild(0) on
-        // currentPlatform still needs it to have at least one child.
-        if (target.childCount > 0)
+        // GetChild(0) needs the chosen platform to have at least one child.
+        if (currentPlatform.childCount > 0)
         {
             Transform child = currentPlatform.GetChild(0);
             if (child != null && child.CompareTag("EndlessMovedPlatform"))

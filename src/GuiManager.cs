@@ -285,8 +285,13 @@ public class GuiManager : MonoBehaviour
 		// Read once here, before any combo timer shrinks the rect, so every run of ComboTimerOn
 		// starts from the full layout width.
 		startWidthComboTimer = comboTimerRect.rect.width;
-		// Subscribed here with no matching unsubscribe in this class.
+		// Subscribed here and removed in OnDestroy.
 		EventManager.onStorageAlarm += SetStorageAlarm;
+	}
+
+	private void OnDestroy()
+	{
+		EventManager.onStorageAlarm -= SetStorageAlarm;
 	}
 
 	private void Start()
@@ -1361,8 +1366,12 @@ public class GuiManager : MonoBehaviour
 		if (value)
 		{
 			comboTimerAnim.SetTrigger("enter");
-			// The handle is kept so SetComboTimer(false) can stop the shrink early. A second true
-			// call overwrites it without stopping the earlier coroutine.
+			// The handle is kept so SetComboTimer(false) can stop the shrink early; a second true
+			// call stops the earlier shrink first.
+			if (comboTimer != null)
+			{
+				StopCoroutine(comboTimer);
+			}
 			comboTimer = StartCoroutine(ComboTimerOn());;
 		}
 		else

@@ -416,8 +416,8 @@ public class KnifeControl : MonoBehaviour {
             Vector3 p = baseAngle == 0 ? contactTransform.position : new Vector3(contactTransform.position.x, thisTransform.position.y, 0);
 
             SetStartPos(p);
-            // The sign is negated because SetStartRot takes a platform rotation while baseAngle
-            // holds its negative.
+            // The sign is negated: in Trees the knife now sits in a trunk on one side, turned as
+            // it stuck, so a respawn keeps that turn and the next throw must reach the other side.
             SetStartRot(-baseAngle);
 
             bool changeDirection = true;

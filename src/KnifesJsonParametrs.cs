@@ -16,11 +16,16 @@ public class KnifesJsonParametrs : MonoBehaviour
             return;
         }
 
-        // Every return to the menu tries the remote file again. The lambda can't be unsubscribed.
-        EventManager.onMenu += () => LoadRemoteParametrs();
+        // Every return to the menu tries the remote file again.
+        EventManager.onMenu += LoadRemoteParametrs;
         // The bundled file loads first, so Get has data before or without the remote reply.
         LoadLocalParametrs();
         LoadRemoteParametrs();
+    }
+
+    private void OnDestroy()
+    {
+        EventManager.onMenu -= LoadRemoteParametrs;
     }
 
     private void LoadRemoteParametrs()

@@ -67,7 +67,15 @@ public class LanguageControl : MonoBehaviour
         }
         else
         {
-            cur.GetComponentInChildren<Text>().color = uncheckColor;
+            // Every toggle that is off takes the uncheck colour: the one that went off is not
+            // cur when a toggle left on in the scene gives way to the saved language's in Awake.
+            foreach (var tog in toggleGroup.GetComponentsInChildren<Toggle>())
+            {
+                if (!tog.isOn)
+                {
+                    tog.GetComponentInChildren<Text>().color = uncheckColor;
+                }
+            }
             uncheck = true;
         }
     }

@@ -30,7 +30,7 @@ public class RemoteDate
                 IPAddress[] addresses = Dns.GetHostEntry(NtpHost).AddressList;
                 IPEndPoint ipEndPoint = new IPEndPoint(addresses[0], NtpPort);
 
-                Socket socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
+                using Socket socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
 
                 socket.ReceiveTimeout = socket.SendTimeout = 5000;
                 socket.Connect(ipEndPoint);

@@ -58,7 +58,8 @@ public class RocketAxeControl : MonoBehaviour
     {
         if (turbo != null)
         {
-            StopCoroutine(turbo);
+            // Each swipe starts a turbo of its own, so all of them are stopped.
+            StopAllCoroutines();
         }
         particlesMainEmission.enabled = false;
         run = false;
@@ -81,7 +82,7 @@ public class RocketAxeControl : MonoBehaviour
 
     private void OnKnifeSwiped(ref float value)
     {
-        // Each swipe starts another turbo, but only the newest is kept for ResetAxe to stop.
+        // Each swipe starts another turbo; ResetAxe stops them all.
         turbo = StartCoroutine(TurboCoroutine());
     }
 

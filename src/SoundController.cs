@@ -84,8 +84,8 @@ public class SoundController : MonoBehaviour
             }
             else
             {
-                // Passing save false clears needPlayGuitarTheme (105 sets it to !false, which is
-                // true); the guitar theme comes back when the rush ends.
+                // Passing save false keeps needPlayGuitarTheme true and main off; the guitar theme
+                // comes back when the rush ends.
                 PlayGuitarTheme(false, false, false);
             }
 
@@ -128,9 +128,9 @@ public class SoundController : MonoBehaviour
             SoundManager.Stop(guitarThemeLink, fade);
             guitarThemeLink = null;
             needPlayGuitarTheme = !save;
-            // This only starts main after the guitar stops; when called from golden rush,
-            // PlayGoldenRushTheme then stops main again at 66.
-            PlayMainTheme();
+            // Main starts after the guitar stops, unless golden rush stops it (save false) and
+            // brings the guitar back after.
+            if (save) PlayMainTheme();
         }
     }
 

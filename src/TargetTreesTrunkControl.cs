@@ -49,8 +49,7 @@ public class TargetTreesTrunkControl : MonoBehaviour
         while (Time.time - time <= curveLenght)
         {
             float newValue = curve.Evaluate(Time.time - time);
-            // Y is multiplied by the sign, so a -1 mirrors the trunk's yaw for the whole shake.
-            thisTransform.eulerAngles = new Vector3(startPos.x + newValue * x, startPos.y * y, startPos.z + newValue);
+            thisTransform.eulerAngles = new Vector3(startPos.x + newValue * x, startPos.y + newValue * y, startPos.z + newValue);
             yield return null;
         }
     }

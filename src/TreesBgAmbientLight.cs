@@ -40,6 +40,8 @@ public class TreesBgAmbientLight : Singleton<TreesBgAmbientLight>
 
     public void SetAmbient(float target)
     {
+        // A fade still running from an earlier call would overwrite this one.
+        StopAllCoroutines();
         Color newColor = Color.white;
         // Each band maps height to 0..1; for example y0 = 0, y1 = 10 and a height of 5 gives the
         // halfway colour.
@@ -69,7 +71,6 @@ public class TreesBgAmbientLight : Singleton<TreesBgAmbientLight>
             return;
         }
 
-        // Coroutines started earlier are not stopped, so several fades can overlap.
         StartCoroutine(Ambient(newColor));
     }
 

@@ -23,6 +23,11 @@ public class TreesSkyPartGenerator : MonoBehaviour
         realPosOffsetY = generatePart.GetChild(0).position.y;
     }
 
+    private void OnDestroy()
+    {
+        EventManager.onKnifeThrusted -= CheckPart;
+    }
+
     private void CheckPart(Vector3 pos, bool newThrust)
     {
         if (pos.y + generateStartOffset > realPosOffsetY)

@@ -7,8 +7,8 @@ public class TutorSoundReciever : MonoBehaviour {
 	int? buttonWaveSoundLink;
 	
 	public void ButtonWave() {
-		// Calling this again replaces the stored handle, so an earlier loop can no longer be
-		// stopped from here.
+		// An earlier loop is stopped first, so the stored handle is the only one playing.
+		StopButtonWave();
 		buttonWaveSoundLink = SoundManager.PlayLooped ("tutorButtonWave");
 	}
 	public void StopButtonWave() {

@@ -64,6 +64,8 @@ public class CloudTests
         {
             // First launch: the account is created and the save uploaded.
             Assert.Contains("@players.example", File.ReadAllText(FirebaseAuth.AccountsPath));
+            // The password is a secret of its own, not the install id that the mail is made from.
+            Assert.NotEqual(PlayerPrefs.GetString("deviceId"), TestGame.Field<string>(TestGame.Find<FirebaseStorageControl>(), "userPassword"));
             Assert.Single(Directory.GetFiles(FirebaseStorage.StorageFolder));
             WriteDatabase("{\"UpdateVersion\":{\"Android\":5}}");
         });

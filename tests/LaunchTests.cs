@@ -140,6 +140,11 @@ public class LaunchTests
         old.coins = 777;
         string binDir = TestGame.NewDataFolder();
         new DataManager(SerializerType.Binary).Save(binDir + "/playerData", "save1", old);
+        // A path that has an extension is written and read as it is.
+        var binary = new DataManager(SerializerType.Binary);
+        binary.Save(binDir + "/copy.bin", "save1", old);
+        Assert.True(binary.TryLoad(binDir + "/copy.bin", "save1", out PlayerData copy));
+        Assert.Equal(777, copy.coins);
 
         TestGame.Relaunch(binDir);
         Assert.Equal(777, TestGame.Find<GameManager>().Coins);

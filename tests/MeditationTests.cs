@@ -40,6 +40,15 @@ public class MeditationTests
         Assert.Equal(1, gm.CurrentNumberStat);
         Assert.Equal("1", CurrentText());
         Assert.Equal(GameState.GamePlay, gm.gameState);
+
+        // Destroyed, the flying points leave the game's static events.
+        var points = TestGame.Find<PointsControl>();
+        Object.Destroy(points.gameObject);
+        foreach (string name in new[] { "onFinishAnimation", "onGameOver", "onSwitchMode", "onMenu" })
+        {
+            var handlers = (System.Delegate)typeof(EventManager).GetField(name, BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            Assert.DoesNotContain(handlers.GetInvocationList(), h => ReferenceEquals(h.Target, points));
+        }
     }
 
     [Fact]
@@ -107,6 +116,14 @@ public class MeditationTests
         TestGame.Run(Weak, "wait 0.8");
         Assert.False(TestGame.Field<bool>(gm, "inZenCombo"));
         Assert.Null(TestGame.Field<int?>(sound, "goldenRushThemeLink"));
+
+        // Thrown, the guitar plays its own theme; the rush takes its place, and main stays off.
+        TestGame.Run("wait 1", "call ShopManager.SetNew 65");
+        for (int i = 0; i < 8; i++) TestGame.Run(i % 2 == 0 ? Throw : ThrowBack, "wait 2.7");
+        Assert.True(TestGame.Field<bool>(gm, "inZenCombo"));
+        Assert.NotNull(TestGame.Field<int?>(sound, "goldenRushThemeLink"));
+        Assert.Null(TestGame.Field<int?>(sound, "guitarThemeLink"));
+        Assert.Null(TestGame.Field<int?>(sound, "mainThemeLink"));
     }
 
     [Fact]

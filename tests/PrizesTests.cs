@@ -173,6 +173,15 @@ public class PrizesTests
         TestGame.Relaunch(dir);
         Assert.Equal(AchivmentState.Rewarded, Achs[5].state);
         Assert.Equal(AchivmentState.Closed, Achs[6].state);
+
+        // A save made before the last achievements were added holds fewer states; an unlock still saves.
+        Gm.playerData.achivmentStates.RemoveRange(3, Gm.playerData.achivmentStates.Count - 3);
+        Gm.SavePlayerData();
+        TestGame.Relaunch(dir);
+        TestGame.Run("call GuiManager.ButtonFaceBook", "wait 0.1");
+        TestGame.Relaunch(dir);
+        Assert.Equal(AchivmentState.Open, Achs[5].state);
+        Assert.Equal(Achs.Length, Gm.playerData.achivmentStates.Count);
     }
 
     [Fact]

@@ -71,6 +71,10 @@ public class SettingsTests
         Assert.Equal("Мишень", GameObject.Find("PrevModeButton").GetComponentInChildren<Text>().text);
         TestGame.Run("call GuiManager.ButtonSettings", "call GuiManager.ButtonLanguage");
         Assert.True(GameObject.Find("Russian").GetComponent<Toggle>().isOn);
+        // The scene's English toggle goes off as the saved one comes on, and takes the uncheck colour.
+        Assert.Equal(GuiState.Language, TestGame.Find<GuiManager>().GetCurrentGuiState());
+        Assert.Equal((Color)new Color32(255, 200, 0, 255), GameObject.Find("Russian").GetComponentInChildren<Text>().color);
+        Assert.Equal((Color)new Color32(160, 160, 160, 255), GameObject.Find("English").GetComponentInChildren<Text>().color);
     }
 
     [Fact]

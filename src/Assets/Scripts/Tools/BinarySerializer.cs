@@ -31,14 +31,19 @@ namespace Assets.Scripts.Tools
 
         public void Serialize(string fullFilePath, string key, PlayerData data)
         {
-            fullFilePath = fullFilePath + ".save";
+            if (!Path.HasExtension(fullFilePath))
+            {
+                fullFilePath = fullFilePath + ".save";
+            }
             CreatePath(fullFilePath);
 
-            FileStream stream = new FileStream(fullFilePath, FileMode.Create);
+            // Written to the file only once the whole save is serialized, so a failure keeps the old file.
+            MemoryStream stream = new MemoryStream();
             BinaryFormatter formatter = new BinaryFormatter();
             try
             {
                 formatter.Serialize(stream, data);
+                File.WriteAllBytes(fullFilePath, stream.ToArray());
             }
             catch (Exception e)
             {
