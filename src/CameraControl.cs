@@ -88,6 +88,18 @@ public class CameraControl : MonoBehaviour
         RecalcAspectRatio();
     }
 
+    private void OnDestroy()
+    {
+        EventManager.onMenu -= ResetCamera;
+        EventManager.onFirstGeneration -= SetSpawnPos;
+        EventManager.onKnifeThrusted -= CameraAction;
+        EventManager.onKnifeSpawned -= CameraAction;
+        EventManager.onKnifeSwiped -= CameraLook;
+        EventManager.onGameOver -= CameraShakeOnGameOver;
+        EventManager.onRestart -= Restart;
+        EventManager.onKnifeRevive -= Revive;
+    }
+
     private void CameraAction(Vector3 pos, bool newTrust)
     {
         GameMode mode = generator.mode;

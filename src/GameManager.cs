@@ -336,8 +336,8 @@ public class GameManager : MonoBehaviour
         achivmentsManager = FindObjectOfType<AchivmentsManager>();
         firebaseStorageControl = FindObjectOfType<FirebaseStorageControl>();
 
-        // Handlers are added here and never removed in the shown code, so a second GameManager in
-        // the scene would handle every event twice.
+        // Handlers are added here and removed in OnDestroy; a second GameManager in the scene
+        // would handle every event twice.
         EventManager.onGamePlay += GameStart;
         EventManager.onSetWeapon += SetWeapon;
         EventManager.onGameOver += OnGameOver;
@@ -352,7 +352,7 @@ public class GameManager : MonoBehaviour
         EventManager.onContinueTarget += CalcTargetStats;
         EventManager.onKnifeSwiped += OnKnifeSwiped;
 
-        EventManager.onFullTutorFinished += () => { Tutor(); };
+        EventManager.onFullTutorFinished += Tutor;
         EventManager.onKnifeRevive += Revive;
 
         gameState = GameState.Menu;
@@ -391,6 +391,26 @@ public class GameManager : MonoBehaviour
         needNewVersion = false;
 
         CheckLanguage();
+    }
+
+    private void OnDestroy()
+    {
+        EventManager.onGamePlay -= GameStart;
+        EventManager.onSetWeapon -= SetWeapon;
+        EventManager.onGameOver -= OnGameOver;
+        EventManager.onRestart -= Restart;
+        EventManager.onMenu -= Menu;
+        EventManager.onKnifeTurned -= TurnKnife;
+        EventManager.onChangeWeapon -= ChangeWeapon;
+        EventManager.onFirstGeneration -= PrepareWeapon;
+        EventManager.onSwitchMode -= SwitchMode;
+        EventManager.onKnifeTarget -= KnifeTarget;
+        EventManager.onKnifeThrusted -= KnifeThrusted;
+        EventManager.onContinueTarget -= CalcTargetStats;
+        EventManager.onKnifeSwiped -= OnKnifeSwiped;
+        EventManager.onKnifeSwiped -= DisableTutor;
+        EventManager.onFullTutorFinished -= Tutor;
+        EventManager.onKnifeRevive -= Revive;
     }
 
     void Start()

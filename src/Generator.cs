@@ -175,6 +175,15 @@ public class Generator : MonoBehaviour
         EventManager.onNewThrust += SetEndlessThrustedPlatfom;
     }
 
+    private void OnDestroy()
+    {
+        EventManager.onSwitchMode -= SwitchMode;
+        EventManager.onKnifeThrusted -= Continue;
+        EventManager.onMenu -= MenuOn;
+        EventManager.onRestart -= Restart;
+        EventManager.onNewThrust -= SetEndlessThrustedPlatfom;
+    }
+
     private void Start()
     {
         guiManager = FindObjectOfType<GuiManager>();

@@ -36,6 +36,14 @@ public class PrizeCostControl : MonoBehaviour
         anim = GetComponent<Animator>();
     }
 
+    private void OnDestroy()
+    {
+        EventManager.onGetPrize -= OnGetPrize;
+        EventManager.onSwitchMode -= OnSwitchMode;
+        EventManager.onMenu -= OnMenu;
+        EventManager.onRestart -= Restart;
+    }
+
     private void Restart()
     {
         anim.SetTrigger("exit");
