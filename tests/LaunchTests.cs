@@ -170,7 +170,7 @@ public class LaunchTests
     {
         string dir = Path.Combine(TestGame.NewDataFolder(), "files");
         var files = new DataManager();
-        // Typed as object: a typed value binds to Save<T>, which writes PlayerPrefs (GAPS part A).
+        // Typed as object: a typed value binds to Save<T>, which writes PlayerPrefs.
         files.Save(dir, "settings", (object)new PlayerDataU1 { music = false });
 
         byte[] bytes = File.ReadAllBytes(Path.Combine(dir, "settings"));
