@@ -271,14 +271,14 @@ public class GameManager : MonoBehaviour
         get { return currentNumberStat; }
         set
         {
-            // The flag tells the GUI whether the number really changed, so it can animate only
+            // changed tells the GUI whether the number really changed, so it can animate only
             // then; the value is redrawn either way.
-            bool flag = false;
-            if (currentNumberStat != value) { flag = true; }
+            bool changed = false;
+            if (currentNumberStat != value) { changed = true; }
 
             currentNumberStat = value;
             
-            guiManager.SetCurrentNumber(currentNumberStat, flag );
+            guiManager.SetCurrentNumber(currentNumberStat, changed );
         }
     }
 
@@ -357,13 +357,13 @@ public class GameManager : MonoBehaviour
 
         gameState = GameState.Menu;
 
-        EventSystem EvtS = FindObjectOfType<EventSystem>();
+        EventSystem eventSystem = FindObjectOfType<EventSystem>();
 
-        if (EvtS != null)
+        if (eventSystem != null)
         {
             // The drag threshold grows with screen density: at 420 dpi it is 15*420/210 = 30
             // pixels. Screen.dpi may be 0 on some devices, which gives a threshold of 0.
-            EvtS.pixelDragThreshold = 15 * (int)Screen.dpi / 210;
+            eventSystem.pixelDragThreshold = 15 * (int)Screen.dpi / 210;
         }
 
         // Single touch keeps a second finger from starting a second swipe during a throw.
@@ -703,7 +703,7 @@ public class GameManager : MonoBehaviour
         lastCurrentNumberStat = actualCurrentNumberStat;
     }
 
-    void KnifeThrusted(Vector3 pos, bool newTrust)
+    void KnifeThrusted(Vector3 pos, bool newThrust)
     {
         StopAntiBugRestart();
 
@@ -711,7 +711,7 @@ public class GameManager : MonoBehaviour
         {
             case GameMode.Endless:
                 
-                if(newTrust)
+                if(newThrust)
                 {
                     int thrustRange = generator.GetThrustRange();
                     pointsControl.SpawnText(curWeapon.position, curWeaponRender.bounds.center, curWeaponRig.angularVelocity.z , thrustRange, PoinsType.Thrust, generator.mode);
@@ -1212,7 +1212,7 @@ public class GameManager : MonoBehaviour
 
     public bool NeedShareReward()
     {
-        bool flag = true;
+        bool needReward = true;
 
         if (GetGeneratorMode() == GameMode.Endless)
         {
@@ -1221,13 +1221,13 @@ public class GameManager : MonoBehaviour
             // wait back.
             if ( (DateTime.UtcNow - playerData.lastEndlessNewRecordShare).TotalMinutes < 30 )
             {
-                flag = false;
+                needReward = false;
             }
 
             playerData.lastEndlessNewRecordShare = DateTime.UtcNow;
         }
 
-        return flag;
+        return needReward;
     }
 
     #region ClickDetect
@@ -1259,9 +1259,9 @@ public class GameManager : MonoBehaviour
         // in the list, and English otherwise.
         if (lang == string.Empty)
         {
-            SystemLanguage sl = Application.systemLanguage;
+            SystemLanguage systemLanguage = Application.systemLanguage;
 
-            switch (sl)
+            switch (systemLanguage)
             {
                 case SystemLanguage.Belarusian:
                 case SystemLanguage.Czech:
@@ -1289,7 +1289,7 @@ public class GameManager : MonoBehaviour
                 case SystemLanguage.ChineseTraditional:
                     // The enum name is passed as the language key, so the localization tables must
                     // use names such as "ChineseSimplified".
-                    SetLanguage(sl.ToString());
+                    SetLanguage(systemLanguage.ToString());
                     break;
                 default:
                     SetLanguage(SystemLanguage.English.ToString());
@@ -1312,14 +1312,14 @@ public class GameManager : MonoBehaviour
 
     public bool IsInternetAvaliable()
     {
-        bool flag = true;
+        bool available = true;
 
         if( Application.internetReachability == NetworkReachability.NotReachable )
         {
-            flag = false;
+            available = false;
         }
 
-        return flag;
+        return available;
     }
 
     void IsNeedNewVersionPopUp()
@@ -2041,42 +2041,42 @@ public class GameManager : MonoBehaviour
 
         // Tries JSON first and falls back to the binary format for save1; if neither loads, a
         // fresh profile is made. The other files have no fallback.
-        bool flag = dataManagerJson.TryLoad(playerDataPath, "save1", out playerData);
+        bool loaded = dataManagerJson.TryLoad(playerDataPath, "save1", out playerData);
 
-        if (!flag)
+        if (!loaded)
         {
-            flag = dataManagerBin.TryLoad(playerDataPath, "save1", out playerData);
+            loaded = dataManagerBin.TryLoad(playerDataPath, "save1", out playerData);
             
-            if (!flag)
+            if (!loaded)
             {
                 ResetPlayerData();
             }
         }
 
-        flag = dataManagerJson.TryLoad<PlayerDataU1>(playerDataPath, "save2", out playerDataU1);
+        loaded = dataManagerJson.TryLoad<PlayerDataU1>(playerDataPath, "save2", out playerDataU1);
 
-        if (!flag)
+        if (!loaded)
         {
             ResetPlayerDataU1();
         }
 
-        flag = dataManagerJson.TryLoad<PlayerDataU2>(playerDataPath, "save3", out playerDataU2);
+        loaded = dataManagerJson.TryLoad<PlayerDataU2>(playerDataPath, "save3", out playerDataU2);
 
-        if (!flag)
+        if (!loaded)
         {
             ResetPlayerDataU2();
         }
 
-        flag = dataManagerJson.TryLoad<PlayerDataU3>(playerDataPath, "save4", out playerDataU3);
+        loaded = dataManagerJson.TryLoad<PlayerDataU3>(playerDataPath, "save4", out playerDataU3);
 
-        if (!flag)
+        if (!loaded)
         {
             ResetPlayerDataU3();
         }
 
-        flag = dataManagerJson.TryLoad<PlayerDataU4>(playerDataPath, "save5", out playerDataU4);
+        loaded = dataManagerJson.TryLoad<PlayerDataU4>(playerDataPath, "save5", out playerDataU4);
 
-        if (!flag)
+        if (!loaded)
         {
             ResetPlayerDataU4();
         }
