@@ -444,18 +444,18 @@ public class KnifeControl : MonoBehaviour {
 
     private int CalcTargetPoints(float contactPosY, float targetPosY) {
         int targetPoints = 1;
-        float gachaMagicNumber = 2.1f;
-        targetPosY -= gachaMagicNumber;
+        float bandHeight = 2.1f;
+        targetPosY -= bandHeight;
 
         // The bands are 2.1 units tall, counted down from 2.1 below the target's y. Band 1 and
         // band 5 give 2 points, bands 2 and 4 give 3, band 3 gives 4, and anything else gives 1.
         // For example, with the target at y=10 the bands start at 7.9, and 4 points need a y
         // between -0.5 and 1.6.
-        if ((contactPosY < targetPosY - gachaMagicNumber && contactPosY > targetPosY - 2 * gachaMagicNumber) || (contactPosY < targetPosY - 5 * gachaMagicNumber && contactPosY > targetPosY - 6 * gachaMagicNumber)) {
+        if ((contactPosY < targetPosY - bandHeight && contactPosY > targetPosY - 2 * bandHeight) || (contactPosY < targetPosY - 5 * bandHeight && contactPosY > targetPosY - 6 * bandHeight)) {
             targetPoints = 2;
-        } else if ((contactPosY < targetPosY - 2 * gachaMagicNumber && contactPosY > targetPosY - 3 * gachaMagicNumber) || (contactPosY < targetPosY - 4 * gachaMagicNumber && contactPosY > targetPosY - 5 * gachaMagicNumber)) {
+        } else if ((contactPosY < targetPosY - 2 * bandHeight && contactPosY > targetPosY - 3 * bandHeight) || (contactPosY < targetPosY - 4 * bandHeight && contactPosY > targetPosY - 5 * bandHeight)) {
             targetPoints = 3;
-        } else if (contactPosY < targetPosY - 3 * gachaMagicNumber && contactPosY > targetPosY - 4 * gachaMagicNumber) {
+        } else if (contactPosY < targetPosY - 3 * bandHeight && contactPosY > targetPosY - 4 * bandHeight) {
             targetPoints = 4;
         }
 
