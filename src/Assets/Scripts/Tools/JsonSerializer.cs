@@ -63,7 +63,7 @@ namespace Assets.Scripts.Tools
 
             try
             {
-                saveData = (JsonPlayerData)JsonUtility.FromJson<JsonPlayerData>(jsonData);
+                saveData = JsonUtility.FromJson<JsonPlayerData>(jsonData);
             }
             catch (Exception e)
             {
@@ -87,7 +87,7 @@ namespace Assets.Scripts.Tools
             }
             try
             {
-                result = (T)JsonUtility.FromJson<T>(jsonData);
+                result = JsonUtility.FromJson<T>(jsonData);
             }
             catch (Exception e)
             {
