@@ -75,11 +75,11 @@ namespace Assets.Scripts.Tools
                 return false;
             }
 
-            byte[] updatedFile = File.ReadAllBytes(fullFilePath);
+            byte[] fileBytes = File.ReadAllBytes(fullFilePath);
             try
             {
                 BinaryFormatter formatter = new BinaryFormatter();
-                using (MemoryStream stream = new MemoryStream(updatedFile))
+                using (MemoryStream stream = new MemoryStream(fileBytes))
                 {
                     result = (PlayerData)formatter.Deserialize(stream);
                 }               
