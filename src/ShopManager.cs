@@ -461,16 +461,16 @@ public class ShopManager : MonoBehaviour {
     }
 
     void TglGroupOnChange(Toggle newActive, bool sound = true) {
-        ShopItem itemColsed = shopData.GetShopItem (newActive);
+        ShopItem newActiveItem = shopData.GetShopItem (newActive);
 
 		// Returns the item that was current to Open when leaving the Selected one for an owned
 		// item.
-		if (curItem.state == ItemState.Selected && itemColsed.state == ItemState.Open)
+		if (curItem.state == ItemState.Selected && newActiveItem.state == ItemState.Open)
 			curItem.state = ItemState.Open;
-		else if (curItem.state == ItemState.Closed && itemColsed.state == ItemState.Closed)
+		else if (curItem.state == ItemState.Closed && newActiveItem.state == ItemState.Closed)
 			curItem.state = ItemState.Closed;
 		
-		curItem = itemColsed;
+		curItem = newActiveItem;
 
 		// Tapping an owned item equips it; tapping a Closed item only previews it and keeps the
 		// equipped one.
@@ -557,7 +557,7 @@ public class ShopManager : MonoBehaviour {
     }
 
     void SetStateSpecs(ItemState state) {
-		int coinsCosts = gameManager.Coins;
+		int coins = gameManager.Coins;
 		weaponName.text = String.Format("{0}", curItem.name);
 
 		if (curItem.logo != null) {
@@ -595,7 +595,7 @@ public class ShopManager : MonoBehaviour {
                 } else {
 					// A coin item is buyable when either the full price or, on sale, the truncated
 					// sale price fits the balance.
-					if ((curItem.price <= coinsCosts || curItem.isNowSale && (int)(curItem.price - saleRatio * curItem.price) <= coinsCosts)
+					if ((curItem.price <= coins || curItem.isNowSale && (int)(curItem.price - saleRatio * curItem.price) <= coins)
 						&& curItem.priceType != PriceType.Ads && curItem.priceType != PriceType.USD) {
 						//  если оружие стоит монет
 						buyButton.gameObject.SetActive (true);
@@ -667,13 +667,12 @@ public class ShopManager : MonoBehaviour {
 	}
 
 	void IncreaseText(ref Text text) {
-		string condtr = text.text.Trim ();
-		int lenth = condtr.Length;
+		string newText = text.text.Trim ();
 		// Single-character text is left as is; longer text gets two trailing spaces so it clears
 		// the outline.
-		if (lenth > 1) condtr += "  ";
+		if (newText.Length > 1) newText += "  ";
 		else return;
-		text.text = condtr;
+		text.text = newText;
 	}
 
 	IEnumerator CheckWeaponsAchievmentsSaved() {
