@@ -1222,8 +1222,8 @@ public class GuiManager : MonoBehaviour
 		var startTime = Time.time;
 		while (Time.time - startTime <= 1f)
 		{
-			var newColor = Mathf.Lerp(start, end, Time.time - startTime);
-			fadeImage.color = new Color32(0, 0, 0, (byte)newColor);
+			var alpha = Mathf.Lerp(start, end, Time.time - startTime);
+			fadeImage.color = new Color32(0, 0, 0, (byte)alpha);
 			yield return null;
 		}
 
@@ -1311,13 +1311,13 @@ public class GuiManager : MonoBehaviour
 	{		
 		// Reads the state before any trigger is sent, so one call makes at most one enter or exit
 		// transition.
-		var anAnimatorStateInfo = arrowUpAnim.GetCurrentAnimatorStateInfo(0);
+		var arrowStateInfo = arrowUpAnim.GetCurrentAnimatorStateInfo(0);
 		// A value of 2 or more shows the arrow, 1 or negative updates the text and hides it, and 0
 		// changes nothing.
 		if (value >= 2)
 		{			
 			arrowUpText.text = string.Format("{0}", value);
-			if (!anAnimatorStateInfo.IsName("enter"))
+			if (!arrowStateInfo.IsName("enter"))
 			{
 				arrowUpAnim.SetTrigger("enter");
 			}
@@ -1325,7 +1325,7 @@ public class GuiManager : MonoBehaviour
 		else if (value != 0)
 		{
 			arrowUpText.text = string.Format("{0}", value);
-			if (anAnimatorStateInfo.IsName("enter"))
+			if (arrowStateInfo.IsName("enter"))
 			{
 				arrowUpAnim.SetTrigger("exit");
 			}
