@@ -26,14 +26,14 @@ public class LanguageControl : MonoBehaviour
     {
         gameManager = FindObjectOfType<GameManager>();
         guiManager = FindObjectOfType<GuiManager>();
-        var name = gameManager.playerData.language;
+        var language = gameManager.playerData.language;
         // Every child toggle gets the listener, so one switch fires twice: once off for the old
         // toggle, once on for the new.
         var toggles = toggleGroup.GetComponentsInChildren<Toggle>();        
         foreach (var tog in toggles)
         {
             tog.onValueChanged.AddListener(OnValueChanged);
-            if (tog.name == name)
+            if (tog.name == language)
             {
                 cur = tog;
             }
