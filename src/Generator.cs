@@ -671,12 +671,12 @@ public class Generator : MonoBehaviour
         platform.gameObject.SetActive(true);
 
         PlatformControl platformControl = platform.GetComponent<PlatformControl>();
-        float ratio = platformControl.width;
+        float width = platformControl.width;
         float maxHeight = platformControl.selfUp;
         float minHeight = platformControl.selfDown;
         // The first platform is placed at x (set to -10 on reset). Each later one goes after the
         // previous right edge, a half width away plus a random gap of 10 to 19.
-        float spawnX = (prevPosEndless == null) ? x : GetSpawnEndlessX(ref ratio);
+        float spawnX = (prevPosEndless == null) ? x : GetSpawnEndlessX(ref width);
         switch (platform.tag)
         {
             case "EndlessTop":
@@ -693,11 +693,11 @@ public class Generator : MonoBehaviour
 
         // A coin can go in the gap between the previous right edge and this platform's left edge,
         // but it is skipped on the first platform because prevPosEndless is still null then.
-        GenerateCoin(prevPosEndless, spawnX - ratio * 0.5f, platform.position.y);
+        GenerateCoin(prevPosEndless, spawnX - width * 0.5f, platform.position.y);
 
         // Records this platform's right edge; the next spawn X and EndlessMiddle stuff both build
         // on it.
-        prevPosEndless = spawnX + ratio * 0.5f;
+        prevPosEndless = spawnX + width * 0.5f;
 
         bool isSpawnGoldenBag = SetGoldenBagPlatform(ref platform);
 
@@ -717,7 +717,7 @@ public class Generator : MonoBehaviour
         }
         else if (platformControl.canSpawnObstacle && !isSpawnGoldenBag)
         {
-            GenerateEndlessObstacle(spawnX, ratio, platform.position.y);
+            GenerateEndlessObstacle(spawnX, width, platform.position.y);
         }
 
         GenerateEndlessStuff(platform.tag, spawnX, spawnYmax, spawnYmin);
@@ -750,9 +750,9 @@ public class Generator : MonoBehaviour
 
     private bool SetGoldenBagPlatform(ref Transform targetPlatform)
     {
-        bool flag = false;
+        bool bagPlaced = false;
         if (genCountEndless == 0)
-            return flag;
+            return bagPlaced;
         // Every endlessGoldenBagRepeat-th platform is queued as a bag holder; the bag is only
         // placed when none is currently shown.
         if (genCountEndless % endlessGoldenBagRepeat == 0)
@@ -760,9 +760,9 @@ public class Generator : MonoBehaviour
         if (endlessGoldenBagPlatforms.Count > 0 && !spawnedGoldenBag)
         {
             SpawnGoldenBag();
-            flag = true;
+            bagPlaced = true;
         }
-        return flag;
+        return bagPlaced;
     }
 
     public void SpawnGoldenBag(bool respawn = false)
@@ -825,10 +825,10 @@ public class Generator : MonoBehaviour
         return endlessThrustCountFromGoldenBag;
     }
 
-    private float GetSpawnEndlessX(ref float ratio)
+    private float GetSpawnEndlessX(ref float width)
     {
         // Assumes prevPosEndless is set. The integer Range gives a gap of 10 to 19.
-        return (float)prevPosEndless + ratio * 0.5f + UnityEngine.Random.Range(10, 20);
+        return (float)prevPosEndless + width * 0.5f + UnityEngine.Random.Range(10, 20);
     }
     
     private void GenerateEndlessStuff(string tag, float spawnX, float spawnYmax, float spawnYmin)
