@@ -427,7 +427,7 @@ public class CameraControl : MonoBehaviour
 
     IEnumerator CameraKnifeLookZen()
     {
-        float curX = gameManager.GetKnifePositionY();
+        float curY = gameManager.GetKnifePositionY();
         moovindRotateUpCoroutine = null;
         moovindRotateDownCoroutine = null;
 
@@ -452,7 +452,7 @@ public class CameraControl : MonoBehaviour
 
             }
 
-            curX = gameManager.GetKnifePositionY();
+            curY = gameManager.GetKnifePositionY();
 
             yield return null;
         }
