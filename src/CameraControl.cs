@@ -102,8 +102,7 @@ public class CameraControl : MonoBehaviour
 
     private void CameraAction(Vector3 pos, bool newTrust)
     {
-        GameMode mode = generator.mode;
-        switch(mode)
+        switch(generator.mode)
         {
             case GameMode.Meditation:
                 CameraDown();
