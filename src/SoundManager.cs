@@ -53,7 +53,7 @@ public static class SoundManager
     private static SoundEntity GetSoundEntity()
     {
         SoundEntity result = null;
-        for (int i = sourceList.Length, j = 0; j < i; j++)
+        for (int count = sourceList.Length, j = 0; j < count; j++)
         {
             if (sourceList[j].IsReady())
             {
@@ -87,9 +87,9 @@ public static class SoundManager
         {
             GameObject go = new GameObject(i.ToString());
             go.transform.SetParent(root.transform,false);
-            AudioSource asr = go.AddComponent<AudioSource>();
+            AudioSource audioSource = go.AddComponent<AudioSource>();
             sourceList[i] = new SoundEntity();
-            sourceList[i].SetSource(asr);
+            sourceList[i].SetSource(audioSource);
         }
 
         if (helper != null)
