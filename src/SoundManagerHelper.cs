@@ -9,8 +9,8 @@ class SoundManagerHelper : MonoBehaviour
     public void PlayFade(SoundEntity se, float fadeTime = 1)
     {
         float cur = se.Volume;
-        float target = 0;
-        StartCoroutine(Fade(se, target, cur, fadeTime));
+        float silentVolume = 0;
+        StartCoroutine(Fade(se, silentVolume, cur, fadeTime));
     }
 
     public void StopFade(SoundEntity se ,float fadeTime = 1)
