@@ -38,40 +38,40 @@ public class ParticlesManager : MonoBehaviour {
     }
 
     public void EmitKnife(int amount, ref Vector3 pos, float rotZ, ref Collider col, ParticlesType type) {
-        ParticlesEffects arr;
+        ParticlesEffects effects;
         Vector3 rot;
 
         switch (gameManager.GetGeneratorMode()) {
             case GameMode.Endless:
                 rot = rot1;
-                arr = endless;
+                effects = endless;
                 break;
             case GameMode.Meditation:
                 rot = rot1;
-                arr = mediation;
+                effects = mediation;
                 break;
             case GameMode.Trees:
                 // rotZ is in 0 to 360; below 180, the effect turns one way, otherwise it is
                 // mirrored.
                 rot = rotZ < 180 ? rot2 : rot3;
-                arr = trees;
+                effects = trees;
                 break;
             case GameMode.Target:
                 rot = rotZ < 180 ? rot2 : rot3;
-                arr = target;
+                effects = target;
                 break;
             default:
                 rot = rot1;
-                arr = mediation;
+                effects = mediation;
                 break;
         }
 
-        ParticleSystem system = arr.fallParticles;
+        ParticleSystem system = effects.fallParticles;
 
         // Определяем какой эффект будет юзаться
         switch (type) {
             case ParticlesType.Thrust:
-                system = arr.thrustParticles;
+                system = effects.thrustParticles;
 
                 // Если это режим игры target, то будем увеличивать эффект в зависимости от попытки
                 if (gameManager.GetGeneratorMode() == GameMode.Target) {
@@ -84,8 +84,8 @@ public class ParticlesManager : MonoBehaviour {
                 }
 
                 // Определяем, относится ли текущий этап к своему листу эффектов для спавна
-                if (arr.specialThrustParticles.Length > 0) {
-                    foreach (SpecialParticles part in arr.specialThrustParticles) {
+                if (effects.specialThrustParticles.Length > 0) {
+                    foreach (SpecialParticles part in effects.specialThrustParticles) {
                         if (part.collider == col) {
                             system = part.particles;
                             break;
@@ -95,11 +95,11 @@ public class ParticlesManager : MonoBehaviour {
 
                 break;
             case ParticlesType.Fall:
-                system = arr.fallParticles;
+                system = effects.fallParticles;
 
                 // Определяем, относится ли текущий этап к своему листу эффектов для спавна
-                if (arr.specialFallParticles.Length > 0) {
-                    foreach (SpecialParticles part in arr.specialFallParticles) {
+                if (effects.specialFallParticles.Length > 0) {
+                    foreach (SpecialParticles part in effects.specialFallParticles) {
                         if (part.collider == col) {
                             system = part.particles;
                             break;
@@ -114,7 +114,7 @@ public class ParticlesManager : MonoBehaviour {
         system.transform.eulerAngles = rot;
 
         // Systems marked play run their own emission, and amount is then ignored.
-        if (!arr.play) {
+        if (!effects.play) {
             system.Emit(amount);
         } else {
             system.Play();
