@@ -86,9 +86,9 @@ public class TreesTrunksControl : MonoBehaviour
     private void NewThrust(ref Collider col, bool flag)
     {
         side = TrunksSide.Right;
-        foreach (Collider col2 in leftColliders)
+        foreach (Collider leftCollider in leftColliders)
         {
-            if (col2 == col)
+            if (leftCollider == col)
             {
                 side = TrunksSide.Left;
                 break;
@@ -100,8 +100,7 @@ public class TreesTrunksControl : MonoBehaviour
     private IEnumerator Vibrate()
     {
         Vector3[] startPositions = new Vector3[curTrunks.Count];
-        // Despite its name this holds the tree's starting rotation.
-        Vector3 curTreeStartPos = curTree.eulerAngles;
+        Vector3 curTreeStartRot = curTree.eulerAngles;
 
         for (int i = 0; i < curTrunks.Count; i++)
         {
@@ -126,7 +125,7 @@ public class TreesTrunksControl : MonoBehaviour
             {
                 curTrunks[i].position = new Vector3(startPositions[i].x + newValue * random[i].x, startPositions[i].y + newValue * random[i].y, startPositions[i].z + newValue * random[i].z);
             }
-            curTree.eulerAngles = new Vector3(curTreeStartPos.x + newValue, curTreeStartPos.y + newValue, curTreeStartPos.z + newValue);
+            curTree.eulerAngles = new Vector3(curTreeStartRot.x + newValue, curTreeStartRot.y + newValue, curTreeStartRot.z + newValue);
 
             yield return null;
         }
