@@ -46,9 +46,9 @@ public class TreesBgControl : Singleton<TreesBgControl>
     private void Awake()
     {
         var control = Instance;
-        var con = FindObjectOfType<CameraControl>();
-        curve = con.GetMoveCurve();
-        camY = con.GetTreesY();
+        var cameraControl = FindObjectOfType<CameraControl>();
+        curve = cameraControl.GetMoveCurve();
+        camY = cameraControl.GetTreesY();
         // The tween length is the time of the curve's last key, so the curve must have at least
         // one key.
         curveLenght = curve.keys[curve.length - 1].time;
