@@ -40,7 +40,7 @@ public class TargetTreesTrunkControl : MonoBehaviour
 
     private IEnumerator Vibrate()
     {
-        Vector3 startPos = thisTransform.eulerAngles;
+        Vector3 startRot = thisTransform.eulerAngles;
 
         float time = Time.time;
         // Random signs send the shake in one of four directions.
@@ -49,7 +49,7 @@ public class TargetTreesTrunkControl : MonoBehaviour
         while (Time.time - time <= curveLenght)
         {
             float newValue = curve.Evaluate(Time.time - time);
-            thisTransform.eulerAngles = new Vector3(startPos.x + newValue * x, startPos.y + newValue * y, startPos.z + newValue);
+            thisTransform.eulerAngles = new Vector3(startRot.x + newValue * x, startRot.y + newValue * y, startRot.z + newValue);
             yield return null;
         }
     }
