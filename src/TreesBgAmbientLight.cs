@@ -83,8 +83,7 @@ public class TreesBgAmbientLight : Singleton<TreesBgAmbientLight>
         while (Time.time - time <= curveLenght)
         {
             float progress = curve.Evaluate(Time.time - time);
-            Color newColor = Color.Lerp(startColor, endColor, progress);
-            RenderSettings.ambientLight = newColor;
+            RenderSettings.ambientLight = Color.Lerp(startColor, endColor, progress);
 
             yield return null;
         }
