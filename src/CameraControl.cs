@@ -102,8 +102,7 @@ public class CameraControl : MonoBehaviour
 
     private void CameraAction(Vector3 pos, bool newTrust)
     {
-        GameMode mode = generator.mode;
-        switch(mode)
+        switch(generator.mode)
         {
             case GameMode.Meditation:
                 CameraDown();
@@ -427,7 +426,7 @@ public class CameraControl : MonoBehaviour
 
     IEnumerator CameraKnifeLookZen()
     {
-        float curX = gameManager.GetKnifePositionY();
+        float curY = gameManager.GetKnifePositionY();
         moovindRotateUpCoroutine = null;
         moovindRotateDownCoroutine = null;
 
@@ -452,7 +451,7 @@ public class CameraControl : MonoBehaviour
 
             }
 
-            curX = gameManager.GetKnifePositionY();
+            curY = gameManager.GetKnifePositionY();
 
             yield return null;
         }
