@@ -276,13 +276,13 @@ public class FirebaseStorageControl : MonoBehaviour
         playerData.basicWeapons.Clear();
         for (int i = 0; i < data.basicWeapons.Length; i++)
         {
-            playerData.basicWeapons.Add((int)data.basicWeapons[i]);
+            playerData.basicWeapons.Add(data.basicWeapons[i]);
         }
         
         playerData.allWeapons.Clear();
         for (int i = 0; i < data.allWeapons.Length; i++)
         {
-            playerData.allWeapons.Add((int)data.allWeapons[i]);
+            playerData.allWeapons.Add(data.allWeapons[i]);
         }
         
         int min = data.weaponStates.Length > playerData.weaponStates.Count ? playerData.weaponStates.Count : data.weaponStates.Length;
@@ -294,7 +294,7 @@ public class FirebaseStorageControl : MonoBehaviour
         min = data.weaponsAdsPrice.Length > playerData.weaponsAdsPrice.Count ? playerData.weaponsAdsPrice.Count : data.weaponsAdsPrice.Length;
         for (int i = 0; i < min; i++)
         {
-            playerData.weaponsAdsPrice[i] = (float)data.weaponsAdsPrice[i];
+            playerData.weaponsAdsPrice[i] = data.weaponsAdsPrice[i];
         }
 
         playerData.achivmentStates.Clear();
