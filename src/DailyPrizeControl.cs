@@ -121,7 +121,7 @@ public class DailyPrizeControl : MonoBehaviour
         // Position within the cycle; round counts completed cycles. With 7 items and day 9: slot
         // 2, round 1, and later slots are labelled days 11 onward.
         day %= length;
-        int round = Mathf.FloorToInt((float)(tempDay / length));
+        int round = Mathf.FloorToInt(tempDay / length);
         for (int i = 0; i < length; i++)
         {
             DailyPrizeItem currentItem = prizeData[i];
