@@ -117,11 +117,11 @@ public class DailyPrizeControl : MonoBehaviour
         timerGo.SetActive(!needGift);
 
         int length = prizeData.Length;
-        int tempDay = day;
+        int claimedDays = day;
         // Position within the cycle; round counts completed cycles. With 7 items and day 9: slot
         // 2, round 1, and later slots are labelled days 11 onward.
         day %= length;
-        int round = Mathf.FloorToInt(tempDay / length);
+        int round = Mathf.FloorToInt(claimedDays / length);
         for (int i = 0; i < length; i++)
         {
             DailyPrizeItem currentItem = prizeData[i];
@@ -138,9 +138,9 @@ public class DailyPrizeControl : MonoBehaviour
                 currentItem.statusText.enabled = true;
                 currentItem.statusText.text = Singleton<LocalizationManager>.Instance.GetTextByKey("dp_claimed");
                 currentItem.statusText.color = prizeData.whiteAlphaColor;
-                // Knife gifts are only given in the first cycle (tempDay below length); after that
+                // Knife gifts are only given in the first cycle (claimedDays below length); after that
                 // a knife slot pays its moneyAmount and its glow is hidden.
-                if (currentItem.type == PrizeType.Knife && tempDay < length)
+                if (currentItem.type == PrizeType.Knife && claimedDays < length)
                 {
                     currentItem.giftImage.sprite = currentItem.knifeSprite;
                     currentItem.coinsCountText.enabled = false;
@@ -169,7 +169,7 @@ public class DailyPrizeControl : MonoBehaviour
                 currentItem.statusText.color = prizeData.whiteFullColor;
                 // Records today's gift for ButtonCollectGift and ButtonGetGift, so Init must run
                 // before either.
-                if (currentItem.type == PrizeType.Knife && tempDay < length)
+                if (currentItem.type == PrizeType.Knife && claimedDays < length)
                 {
                     curDayGiftParams.curDayGiftType = PrizeType.Knife;
                     curDayGiftParams.knifeIndex = currentItem.knifeIndex;
@@ -200,7 +200,7 @@ public class DailyPrizeControl : MonoBehaviour
                 currentItem.statusText.enabled = true;
                 currentItem.statusText.text = string.Format("{0} {1}", Singleton<LocalizationManager>.Instance.GetTextByKey("dp_day"), round * length + i + 1);
                 currentItem.statusText.color = prizeData.whiteAlphaColor;
-                if (currentItem.type == PrizeType.Knife && tempDay < length)
+                if (currentItem.type == PrizeType.Knife && claimedDays < length)
                 {
                     currentItem.giftImage.sprite = currentItem.knifeSprite;
                     currentItem.borderImage.color = prizeData.goldColorFull;
@@ -338,13 +338,13 @@ public class DailyPrizeControl : MonoBehaviour
         // Waits for the burst to spawn its particles before reading them.
         yield return new WaitForSeconds(1f);
 
-        ParticleSystem.Particle[] m_Particles = new ParticleSystem.Particle[coinsParticleSystem.main.maxParticles];
-        int amount = coinsParticleSystem.GetParticles(m_Particles);
+        ParticleSystem.Particle[] particles = new ParticleSystem.Particle[coinsParticleSystem.main.maxParticles];
+        int amount = coinsParticleSystem.GetParticles(particles);
 
         Vector3[] startPos = new Vector3[amount];
         for (var i = 0; i < amount; ++i)
         {
-            startPos[i] = m_Particles[i].position;
+            startPos[i] = particles[i].position;
         }
 
         float time = Time.time;
@@ -355,17 +355,17 @@ public class DailyPrizeControl : MonoBehaviour
             yield return null;
             for (var i = 0; i < amount; ++i)
             {
-                m_Particles[i].position = Vector3.Lerp(startPos[i], coinsTarget.localPosition, curve.Evaluate(Time.time - time));
+                particles[i].position = Vector3.Lerp(startPos[i], coinsTarget.localPosition, curve.Evaluate(Time.time - time));
             }
 
-            coinsParticleSystem.SetParticles(m_Particles, amount);
+            coinsParticleSystem.SetParticles(particles, amount);
         }
         for (var i = 0; i < amount; ++i)
         {
             // Fully transparent to hide the particles before the object is turned off.
-            m_Particles[i].startColor = new Color32(255, 255, 255, 0);
+            particles[i].startColor = new Color32(255, 255, 255, 0);
         }
-        coinsParticleSystem.SetParticles(m_Particles, amount);
+        coinsParticleSystem.SetParticles(particles, amount);
 
         // Coins are granted only after the fly animation ends.
         gameManager.SetMoney(curDayGiftParams.coinsAmount);
