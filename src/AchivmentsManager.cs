@@ -270,10 +270,10 @@ public class AchivmentsManager : MonoBehaviour
         }
     }
 
-    private IEnumerator Fade(bool value = true)
+    private IEnumerator Fade(bool fadeIn = true)
     {
         float time = Time.time;
-        if (value)
+        if (fadeIn)
         {
             fadeImage.enabled = true;
             while (Time.time - time <= .5f)
@@ -299,30 +299,30 @@ public class AchivmentsManager : MonoBehaviour
 
     public void DescriptionButton()
     {
-        bool need = false;
+        bool linkOpened = false;
         // Only the four link goals open a page and refresh the screen; other goals do nothing
         // here.
         if (curAchivment.toggle == rateToggle)
         {
             guiManager.ButtonRate();
-            need = true;
+            linkOpened = true;
         }
         else if (curAchivment.toggle == fbToggle)
         {
             guiManager.ButtonFaceBook();
-            need = true;
+            linkOpened = true;
         }
         else if (curAchivment.toggle == twToggle)
         {
             guiManager.ButtonTwitter();
-            need = true;
+            linkOpened = true;
         }
         else if (curAchivment.toggle == instToggle)
         {
             guiManager.ButtonInstagram();
-            need = true;
+            linkOpened = true;
         }
-        if (need)
+        if (linkOpened)
         {
             InitAchivments();
         }
