@@ -39,9 +39,9 @@ public class CoolDownTimer : MonoBehaviour
     public void Init()
     {
         var dateTime = System.DateTime.UtcNow;
-        double timeSpan = (dateTime - (System.DateTime)playerDataU2.lastRewardVideoWatching).TotalMinutes;
+        double elapsedMinutes = (dateTime - (System.DateTime)playerDataU2.lastRewardVideoWatching).TotalMinutes;
         // Enables the button once the minutes since the last watch reach the configured cooldown.
-        if (timeSpan >= playerDataU2.nextRewardVideoWatchingMinutes)
+        if (elapsedMinutes >= playerDataU2.nextRewardVideoWatchingMinutes)
         {
             guiManager.ButtonWatchingVideoCDOk();
         }
@@ -60,9 +60,9 @@ public class CoolDownTimer : MonoBehaviour
         while (timeSpan.Seconds > 0)
         {
             // Cooldown minutes split into hours and minutes, e.g. 90 gives 1 h 30 min.
-            var tspan = new System.TimeSpan(playerDataU2.nextRewardVideoWatchingMinutes / 60,
+            var cooldown = new System.TimeSpan(playerDataU2.nextRewardVideoWatchingMinutes / 60,
                 playerDataU2.nextRewardVideoWatchingMinutes % 60, 0);
-            timeSpan = tspan - (System.DateTime.UtcNow - (System.DateTime)playerDataU2.lastRewardVideoWatching);
+            timeSpan = cooldown - (System.DateTime.UtcNow - (System.DateTime)playerDataU2.lastRewardVideoWatching);
             textH.text = CheckZero(timeSpan.Hours);
             textM.text = CheckZero(timeSpan.Minutes);
             textS.text = CheckZero(timeSpan.Seconds);
