@@ -27,8 +27,8 @@ public class FirebaseAnalyticsControl : Singleton<FirebaseAnalyticsControl>
         if (send)
         {
             Firebase.Analytics.FirebaseAnalytics.LogEvent("WeaponAds", "Name", name);
-            string name2 = string.Format("weaponAds_{0}", name);
-            Firebase.Analytics.FirebaseAnalytics.LogEvent(name2);
+            string eventName = string.Format("weaponAds_{0}", name);
+            Firebase.Analytics.FirebaseAnalytics.LogEvent(eventName);
         }
     }
 
