@@ -39,8 +39,8 @@ public class KnifesJsonParametrs : MonoBehaviour
 
     private void LoadLocalParametrs()
     {
-        string Backpack = Resources.Load("KnifesParametrs").ToString();
-        knifesParams = JsonUtility.FromJson<KnifesJson>(Backpack);
+        string json = Resources.Load("KnifesParametrs").ToString();
+        knifesParams = JsonUtility.FromJson<KnifesJson>(json);
     }
 
     private IEnumerator Load()
