@@ -34,9 +34,9 @@ public class EndlessPrizeCounterControl : MonoBehaviour
     {
         // Remaining distance sets how many bars show, clamped to the bar count; zero means the
         // bonus is reached.
-        int autt = generator.GetDistanceToGoldenBug();
-        autt = Mathf.Clamp(autt, 0, bars.Length);
-        // Hides every bar first so only the first autt bars end up visible; a full prize's
+        int shownBars = generator.GetDistanceToGoldenBug();
+        shownBars = Mathf.Clamp(shownBars, 0, bars.Length);
+        // Hides every bar first so only the first shownBars bars end up visible; a full prize's
         // pending hide would erase them.
         if (disableBarsCoroutine != null)
         {
@@ -45,18 +45,18 @@ public class EndlessPrizeCounterControl : MonoBehaviour
         DisableEnableBars(bars.Length, false);
         if (animated)
         {
-            if (autt == 0) // полный приз
+            if (shownBars == 0) // полный приз
             {
                 anim.SetTrigger("fullPrize");
                 disableBarsCoroutine = StartCoroutine(DisableBarsWithPause());
                 // On the full prize all bars show and play the full animation, then hide after one
                 // second.
-                autt = bars.Length;
+                shownBars = bars.Length;
                 gameManager.SetSmile(true);
             }
-            SetShootAnim(autt);
+            SetShootAnim(shownBars);
         }
-        DisableEnableBars(autt, true);
+        DisableEnableBars(shownBars, true);
     }
 
     private void DisableEnableBars(int count, bool enable)
