@@ -75,14 +75,14 @@ public class PrizeCostControl : MonoBehaviour
     {
         // Gives the particle system time to emit before its live particles are read.
         yield return waits;
-        ParticleSystem.Particle[] m_Particles = new ParticleSystem.Particle[coinsParticleSystem.main.maxParticles];
+        ParticleSystem.Particle[] coinParticles = new ParticleSystem.Particle[coinsParticleSystem.main.maxParticles];
         // Only the first `amount` entries are filled; the rest of the buffer stays unused.
-        int amount = coinsParticleSystem.GetParticles(m_Particles);
+        int amount = coinsParticleSystem.GetParticles(coinParticles);
 
         Vector3[] startPos = new Vector3[amount];
         for (int i = 0; i < amount; i++)
         {
-            startPos[i] = m_Particles[i].position;
+            startPos[i] = coinParticles[i].position;
         }
 
         float time = Time.time; ;
@@ -93,18 +93,18 @@ public class PrizeCostControl : MonoBehaviour
 
             for (int i = 0; i < amount; i++)
             {
-                m_Particles[i].position = Vector3.Lerp(startPos[i], coinsTarget.localPosition, curve.Evaluate(Time.time - time));
+                coinParticles[i].position = Vector3.Lerp(startPos[i], coinsTarget.localPosition, curve.Evaluate(Time.time - time));
             }
-            coinsParticleSystem.SetParticles(m_Particles, amount);
+            coinsParticleSystem.SetParticles(coinParticles, amount);
         }
 
         for (int i = 0; i < amount; i++)
         {
             // Alpha 0 hides the coins once they arrive instead of destroying them.
-            m_Particles[i].startColor = new Color32(255, 255, 255, 0);
+            coinParticles[i].startColor = new Color32(255, 255, 255, 0);
         }
 
-        coinsParticleSystem.SetParticles(m_Particles, amount);
+        coinsParticleSystem.SetParticles(coinParticles, amount);
 
         gameManager.SetMoney(lastCost);
     }
