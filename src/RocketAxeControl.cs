@@ -88,12 +88,12 @@ public class RocketAxeControl : MonoBehaviour
 
     private IEnumerator TurboCoroutine()
     {
-        float startTorque = thisRig.angularVelocity.z;
+        float startSpin = thisRig.angularVelocity.z;
         yield return wait;
-        float endTorque = thisRig.angularVelocity.z;
+        float endSpin = thisRig.angularVelocity.z;
         // Angular velocity on z dropping over the wait is the condition for the boost; otherwise
         // the axe resets.
-        if (startTorque > endTorque)
+        if (startSpin > endSpin)
         {           
             if (gameManager.playerDataU1.sound && !run)
             {
