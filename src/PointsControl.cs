@@ -54,8 +54,7 @@ public class PointsControl : MonoBehaviour
 
         foreach (Transform point in transform)
         {
-            MovingPoint p = new MovingPoint(point);
-            freePoints.Add(p);
+            freePoints.Add(new MovingPoint(point));
             point.gameObject.SetActive(false);
         }
     }
