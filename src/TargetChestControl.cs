@@ -123,8 +123,7 @@ public class TargetChestControl : MonoBehaviour
         // chest falls freely.
         if (gameManager.Attempt == 8)
         {
-            HingeJoint[] hinges = GetComponents<HingeJoint>();
-            foreach (HingeJoint h in hinges)
+            foreach (HingeJoint h in GetComponents<HingeJoint>())
             {
                 Destroy(h);
             }
