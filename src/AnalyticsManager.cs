@@ -105,7 +105,7 @@ public class AnalyticsManager : Singleton<AnalyticsManager>
         SwitchMode(false);
     }
 
-    private void SwitchModeEvent(bool flag)
+    private void SwitchModeEvent(bool next)
     {
         SwitchMode(true);
     }

@@ -100,7 +100,7 @@ public class CameraControl : MonoBehaviour
         EventManager.onKnifeRevive -= Revive;
     }
 
-    private void CameraAction(Vector3 pos, bool newTrust)
+    private void CameraAction(Vector3 pos, bool newThrust)
     {
         switch(generator.mode)
         {

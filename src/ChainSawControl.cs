@@ -90,7 +90,7 @@ public class ChainSawControl : MonoBehaviour
         particlesThrustEmission.enabled = false;
     }
 
-    private void OnSwitchMode(bool flag)
+    private void OnSwitchMode(bool next)
     {
         ResetSaw();
     }

@@ -72,7 +72,7 @@ public class DestinyControl : MonoBehaviour
         particlesMainEmission.enabled = true;
     }
 
-    private void OnSwitchMode(bool flag)
+    private void OnSwitchMode(bool next)
     {
         ResetKnife();
     }

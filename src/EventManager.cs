@@ -5,9 +5,9 @@ public class EventManager
     #region Delegates
     public delegate void OnGameEvent();
     public delegate void OnGameEventWhithCollider(ref Collider col);
-    public delegate void OnGameEventWhithColliderAndFlag(ref Collider col, bool flag);
+    public delegate void OnGameEventWhithColliderAndFlag(ref Collider col, bool changeDirection);
     public delegate void OnGameEventWhithParams(ref int points);
-    public delegate void OnGameEventWhithFlag(bool flag);
+    public delegate void OnGameEventWhithFlag(bool next);
     public delegate void OnGameEventWithFloat(ref float value);
 
     public delegate void OnWeaponEvent(int index, CoinsRatio ratio);
@@ -111,9 +111,9 @@ public class EventManager
     }
 
     public static event OnGameEventWhithColliderAndFlag onNewThrust;
-    public static void NewThrust(ref Collider col, bool flag)
+    public static void NewThrust(ref Collider col, bool changeDirection)
     {
-        if (onNewThrust != null) onNewThrust(ref col, flag);
+        if (onNewThrust != null) onNewThrust(ref col, changeDirection);
     }
 
     public static event OnGameEvent onRestart;
@@ -123,9 +123,9 @@ public class EventManager
     }
 
     public static event OnGameEventWhithFlag onSwitchMode;
-    public static void SwitchMode(bool flag)
+    public static void SwitchMode(bool next)
     {
-        if (onSwitchMode != null) onSwitchMode(flag);
+        if (onSwitchMode != null) onSwitchMode(next);
     }
 
     public static event OnGameEvent onGamePlay;

@@ -76,7 +76,7 @@ public class FlamethrowerControl : MonoBehaviour
         particlesFailGo.SetActive(false);
     }
 
-    private void OnSwitchMode(bool flag)
+    private void OnSwitchMode(bool next)
     {
         ResetFlamer(true);
     }

@@ -271,8 +271,8 @@ public class GameManager : MonoBehaviour
         get { return currentNumberStat; }
         set
         {
-            // changed tells the GUI whether the number really changed, so it can animate only
-            // then; the value is redrawn either way.
+            // The changed flag tells the GUI whether the number really changed, so it can animate
+            // only then; the value is redrawn either way.
             bool changed = false;
             if (currentNumberStat != value) { changed = true; }
 
@@ -620,7 +620,7 @@ public class GameManager : MonoBehaviour
         GC.Collect();
     }
 
-    void SwitchMode(bool flag)
+    void SwitchMode(bool next)
     {
         guiManager.ResetTurnCount();
         guiManager.ResetSmile();

@@ -407,21 +407,21 @@ public class Generator : MonoBehaviour
         }
     }
 
-    private void SwitchMode(bool flag)
+    private void SwitchMode(bool next)
     {
         switch (mode)
         {
             case GameMode.Meditation:
-                mode = flag ? GameMode.Endless : GameMode.Target;
+                mode = next ? GameMode.Endless : GameMode.Target;
                 break;
             case GameMode.Endless:
-                mode = flag ? GameMode.Trees : GameMode.Meditation;
+                mode = next ? GameMode.Trees : GameMode.Meditation;
                 break;
             case GameMode.Trees:
-                mode = flag ? GameMode.Target : GameMode.Endless;
+                mode = next ? GameMode.Target : GameMode.Endless;
                 break;
             case GameMode.Target:
-                mode = flag ? GameMode.Meditation : GameMode.Trees;
+                mode = next ? GameMode.Meditation : GameMode.Trees;
                 break;
         }
 
@@ -490,7 +490,7 @@ public class Generator : MonoBehaviour
         }
     }
 
-    private void SetEndlessThrustedPlatfom(ref Collider col, bool flag)
+    private void SetEndlessThrustedPlatfom(ref Collider col, bool changeDirection)
     {
         if (mode != GameMode.Endless)
             return;
@@ -501,7 +501,7 @@ public class Generator : MonoBehaviour
         {
             curTransform = curTransform.parent;
         }
-        // The TV reward runs on any hit on the TV platform, even when flag is false, and is
+        // The TV reward runs on any hit on the TV platform, even when changeDirection is false, and is
         // skipped when no-ads was bought, no rewarded video is loaded, or the video limit is
         // reached.
         if (curTransform == endlessTv && !gameManager.IsNoAdsPurchased() && gameManager.IsRewardedVideoLoaded() && gameManager.CheckVideoLimit())
@@ -511,7 +511,7 @@ public class Generator : MonoBehaviour
                 gameManager.SetMoney(30);
             }, "TV");
         }
-        if (!flag)
+        if (!changeDirection)
             return;
         endlessNextThrustRange = 0;
         // The last platform must be looked up before it is replaced below, because the distance is
@@ -537,7 +537,7 @@ public class Generator : MonoBehaviour
         lastEndlessThrustedPlatform = curTransform;
     }
 
-    private void Continue(Vector3 pos, bool newTrust)
+    private void Continue(Vector3 pos, bool newThrust)
     {
         switch (mode)
         {

@@ -62,7 +62,7 @@ public class GlassSwordControl : MonoBehaviour
         CrashSword();
     }
 
-    private void OnSwitchMode(bool flag)
+    private void OnSwitchMode(bool next)
     {
         ResetSword();
     }

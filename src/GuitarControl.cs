@@ -67,7 +67,7 @@ public class GuitarControl : MonoBehaviour
         }
     }
 
-    private void OnSwitchMode(bool flag)
+    private void OnSwitchMode(bool next)
     {
         ResetGuitar();
     }

@@ -135,7 +135,7 @@ public class KnifeControl : MonoBehaviour {
         p.GetParametrs(ref forceRatio, ref torqueRatio, ref minLeftThrustAngle, ref maxLeftThrustAngle, ref particlesAmount, ref addAngle, ref minCabbageStalkAngle, ref maxCabbageStalkAngle);
     }
 
-    private void SwitchMode(bool flag) {
+    private void SwitchMode(bool next) {
         Restart();
     }
 

@@ -33,7 +33,7 @@ public class PlatformControl : MonoBehaviour {
         }
     }
 
-    private void KnifeTrusted(Vector3 pos, bool newTrust) {
+    private void KnifeTrusted(Vector3 pos, bool newThrust) {
         // Every platform gets the event, and inactive ones ignore it.
         if (!thisGo.activeInHierarchy) {
             return;

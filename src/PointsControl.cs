@@ -72,7 +72,7 @@ public class PointsControl : MonoBehaviour
         ResetPoints();
     }
 
-    private void OnSwitchMode(bool flag)
+    private void OnSwitchMode(bool next)
     {
         ResetPoints();
     }

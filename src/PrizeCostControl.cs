@@ -54,7 +54,7 @@ public class PrizeCostControl : MonoBehaviour
         anim.SetTrigger("exit");
     }
 
-    private void OnSwitchMode(bool flag)
+    private void OnSwitchMode(bool next)
     {
         anim.SetTrigger("exit");
     }

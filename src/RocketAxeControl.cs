@@ -75,7 +75,7 @@ public class RocketAxeControl : MonoBehaviour
         ResetAxe();
     }
 
-    private void OnSwitchMode(bool flag)
+    private void OnSwitchMode(bool next)
     {
         ResetAxe();
     }

@@ -46,7 +46,7 @@ public class ShadowKnifeControl : MonoBehaviour
         ready = false;
     }
 
-    private void OnSwitchMode(bool flag)
+    private void OnSwitchMode(bool next)
     {
         // A mode switch cancels any pending fade so the knife never vanishes in the new mode.
         if (invisCoroutine != null)

@@ -4,7 +4,7 @@ using System.Collections;
 class SoundManagerHelper : MonoBehaviour
 {
     /// <summary>
-    /// The Lerp runs from cur down to 0, the reverse of the stop fade.
+    /// The Lerp runs from 0 up to cur, the reverse of the stop fade.
     /// </summary>
     public void PlayFade(SoundEntity se, float fadeTime = 1)
     {

@@ -83,7 +83,7 @@ public class TreesTrunksControl : MonoBehaviour
     /// <summary>
     /// Any collider not listed in leftColliders counts as the right side.
     /// </summary>
-    private void NewThrust(ref Collider col, bool flag)
+    private void NewThrust(ref Collider col, bool changeDirection)
     {
         side = TrunksSide.Right;
         foreach (Collider leftCollider in leftColliders)

@@ -86,7 +86,7 @@ public class TucanControl : MonoBehaviour
         particlesMainEmission.enabled = true;
     }
 
-    private void OnSwitchMode(bool flag)
+    private void OnSwitchMode(bool next)
     {
         ResetTucan();
     }
