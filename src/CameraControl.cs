@@ -122,7 +122,7 @@ public class CameraControl : MonoBehaviour
             return;
         }
 
-        if(gameManager.gameState != GameState.Play)
+        if(gameManager.gameState != GameState.GamePlay)
         {
             return;
         }

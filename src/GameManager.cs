@@ -1324,7 +1324,7 @@ public class GameManager : MonoBehaviour
 
     void IsNeedNewVersionPopUp()
     {
-        if (needNewVersion && guiManager.GetCurrentGuiState() == GuiState.MainMenu && !guiManager.IsAnyModalWindowOpened() && !playerData.newModsTutor)
+        if (needNewVersion && guiManager.GetCurrentGuiState() == GuiState.Menu && !guiManager.IsAnyModalWindowOpened() && !playerData.newModsTutor)
         {
             guiManager.SetNewVersionPopUp();
             needNewVersion = false;
@@ -1335,7 +1335,7 @@ public class GameManager : MonoBehaviour
     {
         // The pop-up appears now only on a clear main menu; otherwise it waits for the next Menu
         // call.
-        if (guiManager.GetCurrentGuiState() == GuiState.MainMenu && !guiManager.IsAnyModalWindowOpened() && !playerData.newModsTutor)
+        if (guiManager.GetCurrentGuiState() == GuiState.Menu && !guiManager.IsAnyModalWindowOpened() && !playerData.newModsTutor)
         {
             guiManager.SetNewVersionPopUp();
         }
@@ -1347,7 +1347,7 @@ public class GameManager : MonoBehaviour
 
     void IsNeedCloudRestorePopUp()
     {
-        if (NeedCloudRestore && guiManager.GetCurrentGuiState() == GuiState.MainMenu && !guiManager.IsAnyModalWindowOpened() && !playerData.newModsTutor)
+        if (NeedCloudRestore && guiManager.GetCurrentGuiState() == GuiState.Menu && !guiManager.IsAnyModalWindowOpened() && !playerData.newModsTutor)
         {
             guiManager.CloudSaveRestorePopUp();
             NeedCloudRestore = false;
@@ -1356,7 +1356,7 @@ public class GameManager : MonoBehaviour
 
     public void NeedCloudRestorePopUp()
     {
-        if (guiManager.GetCurrentGuiState() == GuiState.MainMenu && !guiManager.IsAnyModalWindowOpened() && !playerData.newModsTutor)
+        if (guiManager.GetCurrentGuiState() == GuiState.Menu && !guiManager.IsAnyModalWindowOpened() && !playerData.newModsTutor)
         {
             guiManager.CloudSaveRestorePopUp();
         }

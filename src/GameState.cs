@@ -2,6 +2,5 @@ public enum GameState
 {
     Menu,
     GamePlay,
-    GameOver,
-    Play = GamePlay
+    GameOver
 }

@@ -9,6 +9,5 @@ public enum GuiState
     Language,
     Settings,
     DailyPrize,
-    FullTutorial,
-    MainMenu = Menu
+    FullTutorial
 }

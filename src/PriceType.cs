@@ -2,6 +2,5 @@ public enum PriceType
 {
     InGame,
     Ads,
-    USD,
-    Coins = InGame
+    USD
 }

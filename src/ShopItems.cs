@@ -112,7 +112,7 @@ public class ShopItems : ScriptableObject
     /// </summary>
     public ShopItem[] GetClosedInGame()
     {
-        return list.Where(x => x.state == ItemState.Closed && x.priceType == PriceType.Coins && !x.locked && !x.dailyGift).Select(x => x).ToArray();
+        return list.Where(x => x.state == ItemState.Closed && x.priceType == PriceType.InGame && !x.locked && !x.dailyGift).Select(x => x).ToArray();
     }
 
     public int GetAllVideoCostWeaponsCount()
