@@ -21,7 +21,7 @@ public class AchivmentsItems : ScriptableObject
     
     public Achivment GetAchivment(Toggle toggle)
     {
-        return list.Where(x => x.toggle == toggle).Select(x => x).FirstOrDefault();
+        return list.Where(x => x.toggle == toggle).FirstOrDefault();
     }
     
     public Achivment GetAchivment(AchivmentState state)

@@ -89,22 +89,22 @@ public class ShopItems : ScriptableObject
     /// </summary>
     public ShopItem GetShopItem(Toggle toggle)
     {
-        return list.Where(x => x.toggle == toggle).Select(x => x).FirstOrDefault();
+        return list.Where(x => x.toggle == toggle).FirstOrDefault();
     }
 
     public ShopItem GetSelected()
     {
-        return list.Where(x => x.state == ItemState.Selected).Select(x => x).FirstOrDefault();
+        return list.Where(x => x.state == ItemState.Selected).FirstOrDefault();
     }
 
     public ShopItem GetByPurchaseId(Purchase id)
     {
-        return list.Where(x => x.purchaseId == id).Select(x => x).FirstOrDefault();
+        return list.Where(x => x.purchaseId == id).FirstOrDefault();
     }
 
     public ShopItem GetNowSale()
     {
-        return list.Where(x => x.isNowSale == true).Select(x => x).FirstOrDefault();
+        return list.Where(x => x.isNowSale == true).FirstOrDefault();
     }
 
     /// <summary>
@@ -112,12 +112,12 @@ public class ShopItems : ScriptableObject
     /// </summary>
     public ShopItem[] GetClosedInGame()
     {
-        return list.Where(x => x.state == ItemState.Closed && x.priceType == PriceType.InGame && !x.locked && !x.dailyGift).Select(x => x).ToArray();
+        return list.Where(x => x.state == ItemState.Closed && x.priceType == PriceType.InGame && !x.locked && !x.dailyGift).ToArray();
     }
 
     public int GetAllVideoCostWeaponsCount()
     {
-        return list.Where(x => x.priceType == PriceType.Ads).Select(x => x).ToArray().Length;
+        return list.Where(x => x.priceType == PriceType.Ads).ToArray().Length;
     }
 
     /// <summary>
