@@ -426,7 +426,6 @@ public class CameraControl : MonoBehaviour
 
     IEnumerator CameraKnifeLookZen()
     {
-        float curY = gameManager.GetKnifePositionY();
         moovindRotateUpCoroutine = null;
         moovindRotateDownCoroutine = null;
 
@@ -450,8 +449,6 @@ public class CameraControl : MonoBehaviour
                 StopCoroutine(cameraKnifeLook);
 
             }
-
-            curY = gameManager.GetKnifePositionY();
 
             yield return null;
         }

@@ -252,8 +252,6 @@ public class PointsControl : MonoBehaviour
 
     private IEnumerator MooveTextToTarget()
     {
-        float time = Time.time;
-
         while (movingPoints.Count != 0)
         {
             for (int i = 0; i < movingPoints.Count; i++)
