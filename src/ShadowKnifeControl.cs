@@ -13,15 +13,14 @@ public class ShadowKnifeControl : MonoBehaviour
     [SerializeField] private ParticleSystem particlesEnter;
     private Renderer renderer;
     private Coroutine invisCoroutine;
-    private WaitForSeconds wait3s;
+    private WaitForSeconds wait2s;
     private WaitForSeconds wait02s;
     private bool ready;
 
     private void Awake()
     {
         renderer = GetComponent<Renderer>();
-        // The delay is 2 seconds despite the field name.
-        wait3s = new WaitForSeconds(2f);
+        wait2s = new WaitForSeconds(2f);
         wait02s = new WaitForSeconds(0.2f);
         ready = false;
     }
@@ -102,7 +101,7 @@ public class ShadowKnifeControl : MonoBehaviour
 
     private IEnumerator InvisCoroutine()
     {
-        yield return wait3s;
+        yield return wait2s;
         SoundManager.Play("rikiPuf");
         particlesExit.Emit(20);
         yield return wait02s;
