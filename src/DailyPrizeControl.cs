@@ -138,8 +138,8 @@ public class DailyPrizeControl : MonoBehaviour
                 currentItem.statusText.enabled = true;
                 currentItem.statusText.text = Singleton<LocalizationManager>.Instance.GetTextByKey("dp_claimed");
                 currentItem.statusText.color = prizeData.whiteAlphaColor;
-                // Knife gifts are only given in the first cycle (claimedDays below length); after that
-                // a knife slot pays its moneyAmount and its glow is hidden.
+                // Knife gifts are only given in the first cycle (claimedDays below length); after
+                // that a knife slot pays its moneyAmount and its glow is hidden.
                 if (currentItem.type == PrizeType.Knife && claimedDays < length)
                 {
                     currentItem.giftImage.sprite = currentItem.knifeSprite;

@@ -501,9 +501,9 @@ public class Generator : MonoBehaviour
         {
             curTransform = curTransform.parent;
         }
-        // The TV reward runs on any hit on the TV platform, even when changeDirection is false, and is
-        // skipped when no-ads was bought, no rewarded video is loaded, or the video limit is
-        // reached.
+        // The TV reward runs on any hit on the TV platform, even when changeDirection is false,
+        // and is skipped when no-ads was bought, no rewarded video is loaded, or the video limit
+        // is reached.
         if (curTransform == endlessTv && !gameManager.IsNoAdsPurchased() && gameManager.IsRewardedVideoLoaded() && gameManager.CheckVideoLimit())
         {
             gameManager.ShowRewardedVideo(() =>
